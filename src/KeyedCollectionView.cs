@@ -16,7 +16,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
     public KeyedCollectionView(KeyedCollection<T0, T1> collection)
     {
         // A null collection is rejected here, so later members never check for it.
-        Guard.RequireNotNull(collection, Strings.qy(0x2f728bd6), false);
+        Guard.RequireNotNull(collection, Strings.Get(0x2f728bd6), false);
         this.collection = collection;
     }
 
@@ -95,7 +95,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
         }
         set
         {
-            throw new NotSupportedException(Strings.qy(0x2f728be7));
+            throw new NotSupportedException(Strings.Get(0x2f728be7));
         }
     }
 
@@ -107,7 +107,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
         }
         set
         {
-            throw new NotSupportedException(Strings.qy(0x2f728be7));
+            throw new NotSupportedException(Strings.Get(0x2f728be7));
         }
     }
 
@@ -150,7 +150,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
 
     int IList.Add(object value)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
 
     void IList.Clear()
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     /// <summary>
@@ -181,17 +181,17 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
 
     void IList.Insert(int index, object value)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     void IList.Remove(object value)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     void IList.RemoveAt(int index)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     public void CopyTo(T1[] array, int arrayIndex)
@@ -201,17 +201,17 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
 
     void ICollection<T1>.Add(T1 item)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     void ICollection<T1>.Clear()
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     bool ICollection<T1>.Remove(T1 item)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     /// <summary>
@@ -234,11 +234,11 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
 
     void IList<T1>.Insert(int index, T1 item)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     void IList<T1>.RemoveAt(int index)
     {
-        throw new NotSupportedException(Strings.qy(0x2f728be7));
+        throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 }

@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+internal static class Program
+{
+    /// <summary>
+    /// A projects file given as the first argument is loaded into the tree at start.
+    /// </summary>
+    [STAThread]
+    private static void Main(string[] args)
+    {
+        // AssemblyResolverBootstrap has no members; running its static constructor activates the
+        // resolver before any dependent assembly loads.
+        RuntimeHelpers.RunClassConstructor(typeof(AssemblyResolverBootstrap).TypeHandle);
+
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+        Application.Run(new MainForm2(args.Length > 0 ? args[0] : null));
+    }
+}
