@@ -60,6 +60,6 @@ internal abstract class ApplicationInfo : ApplicationPathProvider
     public override Version Version()
     {
         var info = this;
-        return info.assemblyMetadata?.GetVersion() ?? base.Version();
+        return info.assemblyMetadata?.GetFileVersion() ?? base.Version();
     }
 }

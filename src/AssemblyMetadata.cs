@@ -13,6 +13,22 @@ internal sealed class AssemblyMetadata
     private readonly Func<string> getVersion;
     private readonly Func<int> getBuildNumber;
 
+    public AssemblyMetadata(Assembly assembly)
+    {
+        this.assembly = assembly;
+        if (!string.IsNullOrEmpty(assembly.Location))
+            this.file = new FileInfo(assembly.Location);
+        var buildInfo = assembly.GetCustomAttribute<AssemblyBuildInfoAttribute>();
+        if (buildInfo != null)
+        {
+            this.getTimestamp = () => buildInfo.BuildDate;
+            this.getBuildNumber = () => buildInfo.BuildNumber;
+        }
+        var fileVersion = assembly.GetCustomAttribute<AssemblyFileVersionAttribute>();
+        if (fileVersion != null)
+            this.getVersion = () => fileVersion.Version;
+    }
+
     public Assembly GetAssembly() => this.assembly;
 
     public DateTime? GetTimestamp()
@@ -46,4 +62,13 @@ internal sealed class AssemblyMetadata
     }
 
     public FileInfo GetFile() => this.file;
+
+    /// <summary>
+    /// GetVersion as a Version; null when there is none or it is not a plain version number.
+    /// </summary>
+    public Version GetFileVersion() => Version.TryParse(GetVersion(), out var version) ? version : null;
+
+    public string GetProductName() => this.assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product;
+
+    public string GetCompanyName() => this.assembly.GetCustomAttribute<AssemblyCompanyAttribute>()?.Company;
 }

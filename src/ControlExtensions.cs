@@ -35,8 +35,8 @@ internal static class ControlExtensions
     }
 
     /// <summary>
-    /// The root is translated before its descendants. Every caption goes through Localizer.ajh once
-    /// per call, so calling this twice sends already translated text back through ajh.
+    /// The root is translated before its descendants. Every caption goes through Localizer.Translate
+    /// once per call, so calling this twice sends already translated text back through Translate.
     /// </summary>
     public static void TranslateControlTree(this Control control)
     {
@@ -94,8 +94,8 @@ internal static class ControlExtensions
         FieldInfo[] fields = source.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
         IEnumerable<FieldInfo> itemFields = fields
             .Select(field => new Pair2<FieldInfo, Type>(field, field.FieldType))
-            .Where(pair => typeof(ToolStripItem).IsAssignableFrom(pair.Lf))
-            .Select(pair => pair.Lg);
+            .Where(pair => typeof(ToolStripItem).IsAssignableFrom(pair.GetSecond()))
+            .Select(pair => pair.GetFirst());
         foreach (FieldInfo field in itemFields)
         {
             // A field whose declared type fits can still hold null. The type test below skips it.
@@ -156,56 +156,56 @@ internal static class ControlExtensions
         Form form;
         if ((form = (control as Form)) != null)
         {
-            form.Text = Localizer.ajh(form.Text, null);
+            form.Text = Localizer.Translate(form.Text, null);
             return;
         }
         DataGridViewColumn column;
         if ((column = (target as DataGridViewColumn)) != null)
         {
-            column.HeaderText = Localizer.ajh(column.HeaderText, null);
+            column.HeaderText = Localizer.Translate(column.HeaderText, null);
             return;
         }
         GroupBox groupBox;
         if ((groupBox = (control as GroupBox)) != null)
         {
-            groupBox.Text = Localizer.ajh(groupBox.Text, null);
+            groupBox.Text = Localizer.Translate(groupBox.Text, null);
             return;
         }
         ToolStripItem item;
         if ((item = (target as ToolStripItem)) != null)
         {
-            item.Text = Localizer.ajh(item.Text, null);
-            item.ToolTipText = Localizer.ajh(item.ToolTipText, null);
+            item.Text = Localizer.Translate(item.Text, null);
+            item.ToolTipText = Localizer.Translate(item.ToolTipText, null);
             return;
         }
         Button button;
         if ((button = (control as Button)) != null)
         {
-            button.Text = Localizer.ajh(button.Text, null);
+            button.Text = Localizer.Translate(button.Text, null);
             return;
         }
         CheckBox checkBox;
         if ((checkBox = (control as CheckBox)) != null)
         {
-            checkBox.Text = Localizer.ajh(checkBox.Text, null);
+            checkBox.Text = Localizer.Translate(checkBox.Text, null);
             return;
         }
         RadioButton radioButton;
         if ((radioButton = (control as RadioButton)) != null)
         {
-            radioButton.Text = Localizer.ajh(radioButton.Text, null);
+            radioButton.Text = Localizer.Translate(radioButton.Text, null);
             return;
         }
         Label label;
         if ((label = (control as Label)) != null)
         {
-            label.Text = Localizer.ajh(label.Text, null);
+            label.Text = Localizer.Translate(label.Text, null);
             return;
         }
         TabPage tabPage;
         if ((tabPage = (control as TabPage)) != null)
         {
-            tabPage.Text = Localizer.ajh(tabPage.Text, null);
+            tabPage.Text = Localizer.Translate(tabPage.Text, null);
         }
     }
 }

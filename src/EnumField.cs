@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-internal class EnumField<T> where T : new()
+public class EnumField<T> where T : new()
 {
 
     #region Constructors
@@ -17,8 +17,8 @@ internal class EnumField<T> where T : new()
         _enumField = enumField;
         // Static enum fields ignore the instance argument, so any T instance works here.
         _value = (T)enumField.GetValue( new T() );
-        NameAttribute attribute = enumField.GetCustomAttribute<NameAttribute>();
-        // A NameAttribute overrides the display name; when that yields null, the field's own name
+        FieldLabelAttribute attribute = enumField.GetCustomAttribute<FieldLabelAttribute>();
+        // A FieldLabelAttribute overrides the display name; when that yields null, the field's own name
         // is used instead.
         if( attribute != null ) { _name = FileLocator.ValueOrName( attribute.Value() ); }
         _name = _name ?? enumField.Name;
@@ -41,6 +41,11 @@ internal class EnumField<T> where T : new()
     private readonly T _value;
 
     public T Value { get => _value; }
+
+    /// <summary>
+    /// List controls show an item through ToString, so a field shows its label, not the type name.
+    /// </summary>
+    public override string ToString() => Name;
 
     /// <summary>
     /// Returns the first declared field equal to the value, so aliased members resolve to the

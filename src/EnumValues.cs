@@ -49,6 +49,6 @@ public sealed class EnumValues<T> : IEnumerable<T>
     public IEnumerator<T> GetEnumerator()
     {
         // Each call builds a new enumerator, so several loops may walk the same list.
-        return new EntryEnumerator<T>(this);
+        return new ListEnumerator<T>(this);
     }
 }

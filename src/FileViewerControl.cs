@@ -14,9 +14,9 @@ internal sealed partial class FileViewerControl : UserControl
     {
         this.InitializeComponent();
 
-        var modes = new EnumBindingList<FileViewMode>();
+        var modes = new EnumValues<FileViewMode>().GetEnumFields();
 
-        foreach (EnumValue<FileViewMode> item in modes)
+        foreach (EnumField<FileViewMode> item in modes)
             this.modeList.Items.Add(item);
 
         this.modeList.SelectedItem = modes[0];
@@ -38,7 +38,7 @@ internal sealed partial class FileViewerControl : UserControl
     {
         if (this.view != null && sender == this.modeList)
         {
-            var item = (EnumValue<FileViewMode>)this.modeList.SelectedItem;
+            var item = (EnumField<FileViewMode>)this.modeList.SelectedItem;
 
             this.view.FileViewMode = item.Value;
 

@@ -20,7 +20,7 @@ internal sealed partial class LicenseManager
 
         private ISynchronizeInvoke synchronizingObject;
 
-        public static readonly LicenseManager Default = new LicenseManager(Array.Empty<LicenseBase>());
+        public static readonly LicenseManager Default = new LicenseManager(null, null, Array.Empty<LicenseBase>());
         private EventHandler changed;
 
         private EventHandler expired;
@@ -125,7 +125,7 @@ internal sealed partial class LicenseManager
         }
         public short GetGracePeriod()
         {
-            return this.current.GetGracePeriod();
+            return this.current.GetDaysBase();
         }
         public ReadOnlySources GetReadOnlySources()
         {
@@ -141,7 +141,7 @@ internal sealed partial class LicenseManager
         }
         public DateTime GetLastCheckDate()
         {
-            return this.current.GetLastCheckDate();
+            return this.current.GetActivationDate();
         }
         public string GetLicenseName()
         {
@@ -161,7 +161,7 @@ internal sealed partial class LicenseManager
         }
         public bool IsEvaluation()
         {
-            return this.current.IsEvaluation();
+            return this.current.HasUsageCount();
         }
         public bool IsRegistered()
         {

@@ -9,10 +9,10 @@ internal sealed class ListEnumerator<T> : IEnumerator<T>
 {
     private T state;
 
-    private EnumValueSet<T> collection;
+    private EnumValues<T> collection;
     private int index;
 
-    public ListEnumerator(EnumValueSet<T> collection)
+    public ListEnumerator(EnumValues<T> collection)
     {
         Guard.RequireNotNull(collection, nameof(collection), false);
 
@@ -25,7 +25,7 @@ internal sealed class ListEnumerator<T> : IEnumerator<T>
 
     object IEnumerator.Current => this.state;
 
-    public EnumValueSet<T> GetList() => this.collection;
+    public EnumValues<T> GetList() => this.collection;
 
     public void Dispose()
     {
@@ -39,10 +39,10 @@ internal sealed class ListEnumerator<T> : IEnumerator<T>
         this.index = this.index + 1;
 
         // This re-reads the count on every step, so the enumeration sees the set's current size.
-        if (this.index >= this.collection.Values().Count)
+        if (this.index >= this.collection.GetEnumFields().Count)
             return false;
 
-        this.state = this.collection.Values()[this.index].Value;
+        this.state = this.collection.GetEnumFields()[this.index].Value;
 
         return true;
     }

@@ -8,6 +8,6 @@ sealed class LocalizedCategoryAttribute : CategoryAttribute
     protected override string GetLocalizedString(string value)
     {
         // Resolves the category text through the localizer when the category is first displayed.
-        return Localizer.ajh(value, null);
+        return Localizer.Translate(value, null);
     }
 }

@@ -8,5 +8,5 @@ internal sealed class LocalizedDisplayNameAttribute : DisplayNameAttribute
     /// The localizer receives the raw display name on every read, so the text is translated each
     /// time it is requested.
     /// </summary>
-    public override string DisplayName => Localizer.Localize(base.DisplayName, null);
+    public override string DisplayName => Localizer.Translate(base.DisplayName, null);
 }

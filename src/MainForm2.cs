@@ -2804,7 +2804,7 @@ internal sealed partial class MainForm2 : Form
                         selectState.owner.LoadChildren(session, selectState.eventArgs.Node, selectState.node, out refresh);
                         // Stored with a volatile write because CompletionWorker reads it on the UI
                         // thread.
-                        Thread.VolatileWrite(ref completionWorker.completion, (object)refresh);
+                        Volatile.Write(ref completionWorker.completion, (object)refresh);
                         // Marked only after LoadChildren returns; if it throws, the flag stays
                         // false and the next selection tries again.
                         selectState.node.NodesAlreadyBrowsed = true;
@@ -2916,7 +2916,7 @@ internal sealed partial class MainForm2 : Form
             browseWorker.worker.Join();
             // The refresh action is null when the node's children had already been browsed; then
             // the tree node is not rebuilt.
-            Action refresh = Thread.VolatileRead(ref completion) as Action;
+            Action refresh = Volatile.Read(ref completion) as Action;
             if (refresh != null)
             {
                 refresh.Invoke();

@@ -282,6 +282,53 @@ internal sealed class WatchSession
         }
     }
 
+    /// <summary>
+    /// Reads in one request what the values grid shows of each variable: the value with its
+    /// status and timestamps, the data type and the access level. Nodes of other classes have
+    /// none of these attributes, and method arguments have no node, so they are skipped.
+    /// </summary>
+    public void ReadAttributes(IEnumerable<FileNodeViewModel> watchNodes)
+    {
+        try
+        {
+            List<FileNodeViewModel> variables = watchNodes.Where(a => a.Node != null && a.Node.Category == OpcNodeCategory.Variable).ToList();
+            if (variables.Count == 0)
+            {
+                return;
+            }
+
+            List<OpcReadNode> readNodes = new List<OpcReadNode>();
+            foreach (FileNodeViewModel variable in variables)
+            {
+                readNodes.Add(new OpcReadNode(variable.Node.NodeId, OpcAttribute.Value));
+                readNodes.Add(new OpcReadNode(variable.Node.NodeId, OpcAttribute.DataType));
+                readNodes.Add(new OpcReadNode(variable.Node.NodeId, OpcAttribute.AccessLevel));
+            }
+
+            // Results come in request order, three per variable.
+            OpcValue[] values = _opcClient.ReadNodes(readNodes).ToArray();
+            for (Int32 i = 0; i < variables.Count; i++)
+            {
+                OpcValue value = values[3 * i];
+                UpdateNode(variables[i], value.Value, value.Status, value.SourceTimestamp, value.ServerTimestamp);
+
+                // A bad result has no value; the node then keeps what it had.
+                if (values[3 * i + 1].Value is OpcNodeId dataTypeId)
+                {
+                    variables[i].DataType = (WatchNodeDataType)GetDataType(dataTypeId).Item1;
+                }
+                if (values[3 * i + 2].Value is OpcAccessLevel accessLevel)
+                {
+                    variables[i].AccessLevel = accessLevel;
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            this.OnErrorOccurred(new ErrorEventArgs(ex));
+        }
+    }
+
     public void WriteItems(FileNodeViewModel[] watchNodes)
     {
         WriteItems((IList<FileNodeViewModel>)watchNodes);
@@ -620,8 +667,8 @@ internal sealed class WatchSession
         foreach (FileNodeViewModel watchNode in parentNode.Children)
         {
             // Namespace URIs are ignored, so ids are compared by namespace index and identifier
-            // only.
-            if (OpcNodeId.Equals(watchNode.Node.NodeId, childNodeId, OpcNodeIdComparison.IgnoreNamespaceUri))
+            // only. Method argument rows have no node and match no id.
+            if (watchNode.Node != null && OpcNodeId.Equals(watchNode.Node.NodeId, childNodeId, OpcNodeIdComparison.IgnoreNamespaceUri))
             {
                 returnNodes.Add(watchNode);
             }
@@ -634,6 +681,47 @@ internal sealed class WatchSession
         }
 
         return returnNodes;
+    }
+
+    /// <summary>
+    /// The built-in type a data type's values travel as, and the data type's name. A derived type
+    /// travels as its nearest built-in base type, an enumeration as Int32 (kind Enumeration) and a
+    /// structure as ExtensionObject. Each data type is looked up once per session.
+    /// </summary>
+    private Tuple<OpcDataType, String> GetDataType(OpcNodeId dataTypeId)
+    {
+        Tuple<OpcDataType, String> dataType;
+        if (!_opcDataTypesCache.TryGetValue(dataTypeId, out dataType))
+        {
+            OpcDataTypeSystem typeSystem = _opcClient.GetDataTypeSystem();
+            OpcDataTypeInfo type = typeSystem.GetType(dataTypeId);
+            OpcDataType kind = OpcDataType.Null;
+            OpcNodeId typeId = dataTypeId;
+            while (typeId != null)
+            {
+                // The built-in types are the ids 1 to 29 of namespace 0; OpcDataType uses the same
+                // numbers.
+                if (typeId.NamespaceIndex == 0 && !(typeId.Value is String) && Convert.ToInt32(typeId.Value) <= (Int32)OpcDataType.Enumeration)
+                {
+                    kind = (OpcDataType)Convert.ToInt32(typeId.Value);
+                    break;
+                }
+                OpcDataTypeInfo baseType = typeSystem.GetType(typeId);
+                if (baseType == null)
+                {
+                    break;
+                }
+                if (baseType.IsEnum || baseType.IsStructure)
+                {
+                    kind = baseType.IsEnum ? OpcDataType.Enumeration : OpcDataType.ExtensionObject;
+                    break;
+                }
+                typeId = baseType.BaseTypeId;
+            }
+            dataType = Tuple.Create(kind, type?.Name.Value);
+            _opcDataTypesCache.Add(dataTypeId, dataType);
+        }
+        return dataType;
     }
 
     private void OpcConnect()

@@ -57,7 +57,7 @@ internal static partial class UserInterop
 		/// with no name probing.
 		/// </summary>
 		[DllImport("user32.dll", EntryPoint = "MessageBoxW", ExactSpelling = true, CharSet = CharSet.Unicode)]
-		public static extern MessageBoxResult MessageBoxW(IntPtr owner, string text, string caption, MessageBoxStyle style);
+		public static extern MessageBoxResult MessageBoxW(IntPtr owner, string text, string caption, MessageBoxFlags style);
 	}
 }
 

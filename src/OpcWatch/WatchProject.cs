@@ -276,7 +276,7 @@ namespace OpcWatch
         [
             DisplayName("Verify Servers Certificate Domains"),
             Category("Security"),
-            DefaultValue(true)]
+            DefaultValue(false)]
         public bool VerifyServersCertificateDomains
         {
             get { return verifyServersCertificateDomains; }
@@ -673,8 +673,6 @@ namespace OpcWatch
 
             this.useDynamicDataObjects = true;
 
-            // Defaults to false although the grid attribute declares true, so the grid shows this
-            // value as changed.
             this.verifyServersCertificateDomains = false;
 
             this.userIdentity = new UserIdentity();

@@ -107,6 +107,14 @@ namespace Lorvirix.Licensing
             }
         }
 
+        internal static string NameIsInvalid
+        {
+            get
+            {
+                return ResourceManager.GetString(@"NameIsInvalid", resourceCulture);
+            }
+        }
+
         internal static string SupportExpiredNote
         {
             get

@@ -418,10 +418,10 @@ namespace Lorvirix.Windows.Forms
       this.licensesText = this.licenseeLicensesLabel.Text;
 
       this.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, this.Text, this.GetInfo()?.GetProductName());
-      this.partnerLabel.Text = this.GetInfo()?.GetPartnerInfo();
+      this.partnerLabel.Text = this.GetInfo()?.GetDescription();
       this.ConfigureProductRetailerView();
 
-      var license = this.GetInfo()?.GetLicense();
+      var license = this.GetInfo()?.GetSettings();
       if (license != null)
       {
         license.AddChanged(this.HandleLicenseChanged);
@@ -435,7 +435,7 @@ namespace Lorvirix.Windows.Forms
 
     private void ConfigureProductIconView()
     {
-      var productIcon = this.GetInfo()?.GetProductIcon();
+      var productIcon = this.GetInfo()?.GetContext();
       if (productIcon is null)
       {
         this.productIconPictureBox.Visible = false;
@@ -468,21 +468,21 @@ namespace Lorvirix.Windows.Forms
         this.productInfoLabel.Text = "{0} <{1}>" + Environment.NewLine + "<Lorvirix Automation GmbH & Co. KG>" + Environment.NewLine + "<{2}>" + Environment.NewLine + "<{3}>";
       }
 
-      var license = this.GetInfo()?.GetLicense();
+      var license = this.GetInfo()?.GetSettings();
       if (license is null)
       {
         // Without a license, the license-name slot is filled with an empty string.
-        this.productInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, this.productInfoLabel.Text, this.GetInfo()?.GetProductName(), String.Empty, this.GetInfo()?.GetProductVersion(), DateTime.Now.Year);
+        this.productInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, this.productInfoLabel.Text, this.GetInfo()?.GetProductName(), String.Empty, this.GetInfo()?.GetFileVersion(), DateTime.Now.Year);
       }
       else
       {
-        this.productInfoLabel.Text = String.Format(this.productInfoLabel.Text, this.GetInfo()?.GetProductName(), license.GetLicenseName(), this.GetInfo()?.GetProductVersion(), DateTime.Now.Year);
+        this.productInfoLabel.Text = String.Format(this.productInfoLabel.Text, this.GetInfo()?.GetProductName(), license.GetLicenseName(), this.GetInfo()?.GetFileVersion(), DateTime.Now.Year);
       }
     }
 
     private void ConfigureProductLicenseView()
     {
-      var license = this.GetInfo()?.GetLicense();
+      var license = this.GetInfo()?.GetSettings();
       if (license is null)
       {
         // With no license, the license info text moves into the table's place and the table is
@@ -517,13 +517,13 @@ namespace Lorvirix.Windows.Forms
       var licensee = license.GetLicenseInfo();
       this.licenseeCompanyNameLabel.Text = licensee.GetProductVersion();
       this.licenseeStreetInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}", licensee.GetNotes(), licensee.GetLicenseType());
-      if (String.IsNullOrEmpty(licensee.GetDistrict()))
+      if (String.IsNullOrEmpty(licensee.GetContactName()))
       {
         this.licenseeAddressInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}", licensee.GetLicenseId(), licensee.GetLicenseeName());
       }
       else
       {
-        this.licenseeAddressInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, "<{0}><{1}><{2}>", licensee.GetLicenseId(), licensee.GetLicenseeName(), licensee.GetDistrict());
+        this.licenseeAddressInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, "<{0}><{1}><{2}>", licensee.GetLicenseId(), licensee.GetLicenseeName(), licensee.GetContactName());
       }
       this.licenseeNameInfoLabel.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}", licensee.GetPhone(), licensee.GetAddress());
       this.licenseeEmailLabel.Text = licensee.GetEmail();

@@ -33,7 +33,7 @@ namespace Lorvirix.Windows.Forms
 
         private void InitializeComponent()
         {
-            var resources = ResourceLookup.GetResourceManager<EvaluationView>(DefaultPaths.GetResourceName());
+            var resources = ResourceLookup.GetResourceManager<EvaluationView>(DefaultPaths.GetResourcePath());
             components = new Container();
             infoLabel = new Label();
             warningPictureBox = new PictureBox();
@@ -167,11 +167,11 @@ namespace Lorvirix.Windows.Forms
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            var productIcon = GetInfo()?.GetProductIcon();
+            var productIcon = GetInfo()?.GetContext();
             if (productIcon is Icon icon) productIconPictureBox.Image = icon.ToBitmap();
             else if (productIcon is Image productImage) productIconPictureBox.Image = productImage;
             productNameLabel.Text = GetInfo()?.GetProductName();
-            var licenseManager = GetInfo()?.GetLicenseManager();
+            var licenseManager = GetInfo()?.GetSettings();
             if (licenseManager != null)
             {
                 // A set UsageDaysExceeded flag always shows 0 days. Otherwise the count is

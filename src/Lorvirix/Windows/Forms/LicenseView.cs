@@ -55,7 +55,7 @@ namespace Lorvirix.Windows.Forms
 
 		private void InitializeComponent()
 		{
-			ResourceLookup.GetResourceManager<LicenseView>(DefaultPaths.GetResourceBaseName());
+			ResourceLookup.GetResourceManager<LicenseView>(DefaultPaths.GetResourcePath());
 			this.productNameLabel = new System.Windows.Forms.Label();
 			this.infoLabel = new System.Windows.Forms.Label();
 			this.registrationInfoLabel = new System.Windows.Forms.Label();
@@ -273,12 +273,12 @@ namespace Lorvirix.Windows.Forms
 		{
 			base.OnLoad(e);
 
-			object image = this.GetInfo()?.GetIcon();
+			object image = this.GetInfo()?.GetContext();
 			if (image is Icon icon)
 				this.productIconPictureBox.Image = icon.ToBitmap();
 			else if (image is Image bitmap)
 				this.productIconPictureBox.Image = bitmap;
-			this.productNameLabel.Text = this.GetInfo()?.GetName();
+			this.productNameLabel.Text = this.GetInfo()?.GetProductName();
 			// Both buttons can trigger an elevated relaunch, so they show the shield.
 			ButtonExtensions.SetShieldIcon(this.removeLicenseButton, true);
 			ButtonExtensions.SetShieldIcon(this.acceptButton, true);
@@ -301,7 +301,7 @@ namespace Lorvirix.Windows.Forms
 			bool success = false;
 			License license = null;
 
-			LicenseManager manager = this.GetInfo()?.GetLicenseManager();
+			LicenseManager manager = this.GetInfo()?.GetSettings();
 			if (manager != null)
             {
 				license = manager.GetReadOnlySources().OfType<License>().FirstOrDefault();
@@ -374,7 +374,7 @@ namespace Lorvirix.Windows.Forms
 			{
 				bool valid = false;
 
-				LicenseManager manager = this.GetInfo()?.GetLicenseManager();
+				LicenseManager manager = this.GetInfo()?.GetSettings();
 				License license = null;
 				if (manager != null)
                 {
@@ -399,7 +399,7 @@ namespace Lorvirix.Windows.Forms
 
 		private void HandleViewClick(object sender, EventArgs e)
 		{
-			LicenseManager manager = this.GetInfo()?.GetLicenseManager();
+			LicenseManager manager = this.GetInfo()?.GetSettings();
 			License license = null;
 			if (manager != null)
 			{
@@ -418,7 +418,7 @@ namespace Lorvirix.Windows.Forms
 						string machineCode;
 						try
 						{
-							machineCode = license.GetMachineCode();
+							machineCode = license.GetMachineCodeBase64();
 						}
 						catch (Exception ex) when (ExceptionExtensions.FailFastOnOutOfMemory(ex))
 						{
@@ -480,7 +480,7 @@ namespace Lorvirix.Windows.Forms
 			bool success = false;
 			License license = null;
 
-			LicenseManager manager = this.GetInfo()?.GetLicenseManager();
+			LicenseManager manager = this.GetInfo()?.GetSettings();
 			if (manager != null)
 			{
 				license = manager.GetReadOnlySources().OfType<License>().FirstOrDefault();
@@ -548,7 +548,7 @@ namespace Lorvirix.Windows.Forms
 
 		private void UpdateView()
 		{
-			LicenseManager manager = this.GetInfo()?.GetLicenseManager();
+			LicenseManager manager = this.GetInfo()?.GetSettings();
 			License license = null;
 			if (manager != null)
             {
