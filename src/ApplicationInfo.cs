@@ -22,7 +22,7 @@ internal abstract class ApplicationInfo : ApplicationPathProvider
     public static LicenseManager GetSettings()
     {
         // Returns null when the active provider is not an ApplicationInfo.
-        ApplicationInfo a = ApplicationPathProvider.GetActiveProvider() as ApplicationInfo;
+        ApplicationInfo a = ApplicationPathProvider.GetCurrentProvider() as ApplicationInfo;
         if (a == null) return null;
         return a.Settings();
     }

@@ -25,27 +25,19 @@ internal abstract class ApplicationPathProvider
     }
 
     /// <summary>
-    /// The provider the static members answer from: the current one.
-    /// </summary>
-    public static ApplicationPathProvider GetActiveProvider()
-    {
-        return current;
-    }
-
-    /// <summary>
-    /// The product name of the active provider; null without one.
+    /// The product name of the current provider; null without one.
     /// </summary>
     public static string GetApplicationName()
     {
-        return GetActiveProvider()?.ProductName();
+        return GetCurrentProvider()?.ProductName();
     }
 
     /// <summary>
-    /// The file that starts the application, as the active provider knows it; null without one.
+    /// The file that starts the application, as the current provider knows it; null without one.
     /// </summary>
     public static string GetCommandFileName()
     {
-        return GetActiveProvider()?.ApplicationPath();
+        return GetCurrentProvider()?.ApplicationPath();
     }
 
     public virtual string ApplicationPath()
