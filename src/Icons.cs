@@ -49,6 +49,11 @@ internal static class Icons
 
     public static object Write() => Blank(16, 16);
 
+    /// <summary>
+    /// The tree's 17 images side by side, one 16x16 image each.
+    /// </summary>
+    public static Image TreeImages() => Blank(16 * 17, 16);
+
     public static Image GetRefreshImage() => Blank(16, 16);
 
     public static Image GetSaveFileImage() => Blank(16, 16);

@@ -2232,6 +2232,8 @@ internal sealed partial class MainForm2 : Form
         saveButton.Text = Strings.Get(796061552);
         saveButton.Click += new EventHandler(OnSaveClick);
         treeImages.ImageStream = (ImageListStreamer)resources.GetObject(Strings.Get(796060493));
+        // The image stream's art is not part of this source; blank tree images stand in for it.
+        treeImages.Images.AddStrip(Icons.TreeImages());
         treeImages.TransparentColor = Color.Transparent;
         treeImages.Images.SetKeyName(0, Strings.Get(796060519));
         treeImages.Images.SetKeyName(1, Strings.Get(796060534));
