@@ -1244,6 +1244,7 @@ internal sealed partial class MainForm2 : Form
                 treeNode = treeNode.Parent;
             }
             OpcNodeInfo info = clientNode.Node;
+            copyIdMenuItem.Enabled = true;
             copyValueMenuItem.Enabled = info is OpcVariableNodeInfo;
             bool canCopyCode;
             // Code can be copied for variables and methods, and for type nodes only when they are

@@ -15,8 +15,8 @@ namespace Opc.UaFx.Client
 {
     public class OpcClient : INodeBrowser
     {
-        public const int DefaultDisconnectTimeout = 5000;
-        public const int DefaultReconnectTimeout = 5000;
+        public const int DefaultDisconnectTimeout = 10000;
+        public const int DefaultReconnectTimeout = 10000;
         public const int DefaultSessionTimeout = 60000;
 
         private static readonly object ChannelLock = new object();

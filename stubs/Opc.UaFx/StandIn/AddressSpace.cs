@@ -156,7 +156,7 @@ namespace Opc.UaFx.StandIn
             return arguments.Cast<object[]>().Select(fields =>
             {
                 OpcNodeId dataTypeId = fields[1] as OpcNodeId ?? OpcNodeId.Parse((string)fields[1]);
-                int valueRank = fields[2] is int ? (int)fields[2] : -1;
+                int valueRank = fields[2] != null ? Convert.ToInt32(fields[2]) : -1;
                 return new OpcArgumentInfo((string)fields[0], dataTypeId, GetBuiltInType(dataTypeId), valueRank, fields.Length > 4 ? fields[4] as string : null);
             }).ToArray();
         }

@@ -63,6 +63,7 @@ namespace Opc.UaFx.StandIn
             ownDataTypes = space.Nodes.Count(n => n.Category == OpcNodeCategory.DataType);
 
             AddBuiltInDataTypes(space);
+            AddBaseFolders(space);
             AddInverseReferences(space);
             foreach (UaNode node in space.Nodes.Where(n => n.ValueElement != null))
             {
@@ -146,6 +147,32 @@ namespace Opc.UaFx.StandIn
                     // Id 22 is the Structure data type, the base of every structure.
                     AddBuiltIn(space, new OpcNodeId((int)type), type == OpcDataType.ExtensionObject ? "Structure" : type.ToString(), baseDataType);
                 }
+            }
+        }
+
+        // A companion file leaves out the namespace-0 folders; they are added so that its types
+        // can be browsed from the root like a server's.
+        private static void AddBaseFolders(AddressSpace space)
+        {
+            AddFolder(space, 84, "Root", OpcNodeCategory.Object, 85, 86, 87);
+            AddFolder(space, 85, "Objects", OpcNodeCategory.Object);
+            AddFolder(space, 86, "Types", OpcNodeCategory.Object, 88, 90);
+            AddFolder(space, 87, "Views", OpcNodeCategory.Object);
+            AddFolder(space, 88, "ObjectTypes", OpcNodeCategory.Object, 58);
+            AddFolder(space, 90, "DataTypes", OpcNodeCategory.Object, (int)OpcDataType.Variant);
+            AddFolder(space, 58, "BaseObjectType", OpcNodeCategory.ObjectType);
+        }
+
+        private static void AddFolder(AddressSpace space, int id, string name, OpcNodeCategory category, params int[] children)
+        {
+            if (space.Find(new OpcNodeId(id)) == null)
+            {
+                UaNode node = new UaNode(new OpcNodeId(id), category, name);
+                foreach (int child in children)
+                {
+                    node.References.Add(new UaReference("Organizes", new OpcNodeId(child), true));
+                }
+                space.Add(node);
             }
         }
 
