@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -59,6 +61,40 @@ internal sealed class MainWindowHost : IDisposable
     public void Click(string fieldName)
     {
         this.Invoke(() => this.Get<ToolStripItem>(fieldName).PerformClick());
+    }
+
+    /// <summary>
+    /// A projects file, as the toolbar's Save writes it, with one project for the address that
+    /// accepts the server's certificate without asking.
+    /// </summary>
+    public static string WriteProjectsFile(string address)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "<ArrayOfWatchProject><WatchProject><ServerAddress>" + address
+            + "</ServerAddress><AutoAcceptUntrustedCertificates>true</AutoAcceptUntrustedCertificates>"
+            + "</WatchProject></ArrayOfWatchProject>");
+        return file;
+    }
+
+    /// <summary>
+    /// Expands the tree down the path of node texts below the first project, as the user does,
+    /// waiting for each level to load (the first expand connects), and selects the last node.
+    /// </summary>
+    public TreeNode Select(params string[] path)
+    {
+        TreeNode node = this.Invoke(() => this.Get<TreeView>("nodeTree").Nodes[0]);
+        foreach (string text in path)
+        {
+            TreeNode parent = node;
+            this.Invoke(() => parent.Expand());
+            if (!StandInServer.WaitUntil(() => (node = this.Invoke(() => parent.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == text))) != null))
+            {
+                throw new TimeoutException("No tree node " + text + " below " + parent.Text);
+            }
+        }
+        TreeNode selected = node;
+        this.Invoke(() => this.Get<TreeView>("nodeTree").SelectedNode = selected);
+        return selected;
     }
 
     public void Dispose()
