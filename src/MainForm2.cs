@@ -116,6 +116,7 @@ internal sealed partial class MainForm2 : Form
     private ToolStripMenuItem exportMenuItem;
     private ToolStripButton convertButton;
     private readonly object m_lock = new object();
+    private object m_shownValue;
 
     /// <summary>
     /// fileName may be null; then no projects are loaded at start.
@@ -127,6 +128,9 @@ internal sealed partial class MainForm2 : Form
         m_openClients = new Dictionary<WatchProject, WatchSession>();
         SetupTreeDrawing();
         eventLog.SubscribeOpenProject(new EventHandler<WatchProjectEventArgs>(OnOpenProject));
+        // Mono's grid reports the new value as OldValue, so the value the row showed when selected
+        // is kept for putting it back.
+        propertyGrid.SelectedGridItemChanged += (sender, e) => m_shownValue = e.NewSelection?.Value;
         // The PropertyGrid's inner view and two of its methods are looked up through reflection.
         // If any lookup fails, the exception is ignored and the fields stay null;
         // ResetPropertyGridScroll and OnFormLoad then do nothing.
@@ -986,7 +990,7 @@ internal sealed partial class MainForm2 : Form
                 {
                     if (propertyDescriptor.DisplayName == e.ChangedItem.Label)
                     {
-                        propertyDescriptor.SetValue(propertyGrid.SelectedObject, e.OldValue);
+                        propertyDescriptor.SetValue(propertyGrid.SelectedObject, m_shownValue);
                         break;
                     }
                 }
@@ -994,7 +998,7 @@ internal sealed partial class MainForm2 : Form
                 {
                     if (propertyDescriptor.DisplayName == e.ChangedItem.Label)
                     {
-                        propertyDescriptor.SetValue(((WatchProject)propertyGrid.SelectedObject).UserIdentity, e.OldValue);
+                        propertyDescriptor.SetValue(((WatchProject)propertyGrid.SelectedObject).UserIdentity, m_shownValue);
                         break;
                     }
                 }
@@ -1002,7 +1006,7 @@ internal sealed partial class MainForm2 : Form
                 {
                     if (propertyDescriptor.DisplayName == e.ChangedItem.Label)
                     {
-                        propertyDescriptor.SetValue(((WatchProject)propertyGrid.SelectedObject).CertificateStores, e.OldValue);
+                        propertyDescriptor.SetValue(((WatchProject)propertyGrid.SelectedObject).CertificateStores, m_shownValue);
                         break;
                     }
                 }
@@ -1010,7 +1014,7 @@ internal sealed partial class MainForm2 : Form
                 {
                     if (propertyDescriptor.DisplayName == e.ChangedItem.Label)
                     {
-                        propertyDescriptor.SetValue(((WatchProject)propertyGrid.SelectedObject).Policy, e.OldValue);
+                        propertyDescriptor.SetValue(((WatchProject)propertyGrid.SelectedObject).Policy, m_shownValue);
                         break;
                     }
                 }
@@ -1021,6 +1025,7 @@ internal sealed partial class MainForm2 : Form
                 m_openClient.Value.Disconnect();
             }
         }
+        m_shownValue = e.ChangedItem.Value;
         // The labels and the tree text are refreshed in both cases, since the project's name or
         // policy may have changed.
         projectNameLabel.Text = ((WatchProject)propertyGrid.SelectedObject).ToString();
@@ -2383,6 +2388,9 @@ internal sealed partial class MainForm2 : Form
         mainTabs.Margin = new Padding(0);
         mainTabs.Name = Strings.Get(796059558);
         mainTabs.Padding = new Point(0, 0);
+        // Mono makes a tab as high as its caption, and the captions come from the string table; a
+        // set height keeps the tabs visible and clickable.
+        mainTabs.ItemSize = new Size(0, 18);
         mainTabs.SelectedIndex = 0;
         mainTabs.Size = new Size(658, 406);
         mainTabs.TabIndex = 7;
@@ -2965,6 +2973,8 @@ internal sealed partial class MainForm2 : Form
         internal void RefreshChildren()
         {
             owner.FillTreeNode(node, target.Children);
+            // The tree node now holds the children, so a later expand must not replace them.
+            target.TreeViewItemsAlreadyAdded = true;
         }
     }
 

@@ -137,10 +137,8 @@ internal sealed class TypeSystemExport
     public void SaveAsOpcNodeSet(string fileName)
     {
         List<XElement> nodes = new List<XElement>();
-        HashSet<OpcNodeId> written = new HashSet<OpcNodeId>();
         foreach (OpcDataTypeInfo type in GetOwnDataTypes())
         {
-            written.Add(type.TypeId);
             XElement node = CreateNode("UADataType", type.TypeId, type.Name.Value, null, null, CreateReference("HasSubtype", type.BaseTypeId, false));
             XElement definition = new XElement(NodeSetNamespace + "Definition", new XAttribute("Name", GetBrowseName(type.TypeId, type.Name.Value)));
             foreach (OpcDataFieldInfo field in type.Fields)
@@ -167,12 +165,9 @@ internal sealed class TypeSystemExport
             node.Add(definition);
             nodes.Add(node);
         }
-        foreach (TypeItem item in m_items)
+        foreach (TypeItem item in GetOtherItems())
         {
-            if (!written.Contains(item.Node.NodeId))
-            {
-                nodes.AddRange(CreateNodes(item));
-            }
+            nodes.AddRange(CreateNodes(item));
         }
         int namespaceCount = GetOwnDataTypes().Select(type => type.TypeId.NamespaceIndex).Concat(m_items.Select(item => item.Node.NodeId.NamespaceIndex)).DefaultIfEmpty(0).Max();
         XElement nodeSet = new XElement(NodeSetNamespace + "UANodeSet",
@@ -196,10 +191,8 @@ internal sealed class TypeSystemExport
     {
         StringBuilder rows = new StringBuilder();
         AppendRow(rows, "NodeId", "BrowseName", "Kind", "DataType", "Parent", "Value");
-        HashSet<OpcNodeId> written = new HashSet<OpcNodeId>();
         foreach (OpcDataTypeInfo type in GetOwnDataTypes())
         {
-            written.Add(type.TypeId);
             AppendRow(rows, type.TypeId, type.Name.Value, OpcNodeCategory.DataType, null, type.BaseTypeId, null);
             foreach (OpcDataFieldInfo field in type.Fields)
             {
@@ -213,14 +206,11 @@ internal sealed class TypeSystemExport
                 }
             }
         }
-        foreach (TypeItem item in m_items)
+        foreach (TypeItem item in GetOtherItems())
         {
-            if (!written.Contains(item.Node.NodeId))
-            {
-                OpcVariableNodeInfo variable = item.Node as OpcVariableNodeInfo;
-                OpcTypeNodeInfo type = item.Node as OpcTypeNodeInfo;
-                AppendRow(rows, item.Node.NodeId, item.Node.Name.Value, item.Node.Category, variable?.DataTypeId, item.ParentId ?? type?.BaseTypeId, null);
-            }
+            OpcVariableNodeInfo variable = item.Node as OpcVariableNodeInfo;
+            OpcTypeNodeInfo type = item.Node as OpcTypeNodeInfo;
+            AppendRow(rows, item.Node.NodeId, item.Node.Name.Value, item.Node.Category, variable?.DataTypeId, item.ParentId ?? type?.BaseTypeId, null);
         }
         File.WriteAllText(fileName, rows.ToString(), Encoding.UTF8);
     }
@@ -238,7 +228,16 @@ internal sealed class TypeSystemExport
     private IEnumerable<OpcDataTypeInfo> GetOwnDataTypes()
     {
         // The standard's own types (namespace 0) are known to every reader and are not exported.
-        return m_typeSystem.GetTypes().Where(type => !type.IsBuiltIn && type.TypeId.NamespaceIndex != 0);
+        return m_typeSystem.GetTypes().Where(type => type.TypeId.NamespaceIndex != 0);
+    }
+
+    /// <summary>
+    /// The type items other than the data types, which are written from the type system.
+    /// </summary>
+    private IEnumerable<TypeItem> GetOtherItems()
+    {
+        HashSet<OpcNodeId> dataTypes = new HashSet<OpcNodeId>(GetOwnDataTypes().Select(type => type.TypeId));
+        return m_items.Where(item => !dataTypes.Contains(item.Node.NodeId));
     }
 
     private IEnumerable<XElement> CreateNodes(TypeItem item)
@@ -287,8 +286,8 @@ internal sealed class TypeSystemExport
     }
 
     /// <summary>
-    /// The arguments variable keeps the id of the method's own child where the method has one;
-    /// otherwise an id is made from the method's id.
+    /// The arguments variable keeps the id of the method's own child, the property the arguments
+    /// were read from.
     /// </summary>
     private static XElement CreateArguments(OpcMethodNodeInfo method, string name, OpcArgumentInfo[] arguments, List<XElement> methodReferences)
     {
@@ -296,8 +295,7 @@ internal sealed class TypeSystemExport
         {
             return null;
         }
-        OpcNodeInfo child = method.Children().FirstOrDefault(other => other.Name.Value == name);
-        OpcNodeId id = child != null ? child.NodeId : new OpcNodeId(method.NodeId.Value + "/" + name, method.NodeId.NamespaceIndex);
+        OpcNodeId id = method.Children().First(other => other.Name.Value == name).NodeId;
         methodReferences.Add(CreateReference("HasProperty", id, true));
         XElement node = CreateNode("UAVariable", id, name, method.NodeId, null,
             CreateReference("HasTypeDefinition", new OpcNodeId(68), true),
