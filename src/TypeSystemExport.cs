@@ -217,7 +217,7 @@ internal sealed class TypeSystemExport
 
     /// <summary>
     /// Neither source gives its namespace table, so the URIs are made from the name. A node set's
-    /// name is already the URI of its first namespace, which keeps that URI through a conversion.
+    /// name is a URI already (its model's, else its first namespace's) and is kept as it is.
     /// </summary>
     private string GetNamespaceUri(int index)
     {

@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -26,7 +26,8 @@ public class AboutTests
         try
         {
             ToolStripItem about = (ToolStripItem)typeof(MainForm2).GetField("copyButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
-            main.BeginInvoke(new Action(about.PerformClick));
+            // The click returns once the modal dialog has closed.
+            Task click = Task.Run(() => main.Invoke(new Action(about.PerformClick)));
             Form view = null;
             Assert.True(StandInServer.WaitUntil(() => (view = OpenForm("AboutView")) != null));
             string[] shown = (string[])view.Invoke(new Func<string[]>(() =>
@@ -35,6 +36,7 @@ public class AboutTests
                 view.Close();
                 return texts;
             }));
+            Assert.True(click.Wait(10000));
 
             string name = program.GetCustomAttribute<AssemblyProductAttribute>().Product;
             string version = program.GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
@@ -45,7 +47,7 @@ public class AboutTests
         finally
         {
             main.Invoke(new Action(main.Close));
-            thread.Join(10000);
+            Assert.True(thread.Join(10000));
         }
     }
 
