@@ -18,7 +18,7 @@ namespace OpcWatch
         {
             // The defaults lie in the user's application data, so every project of the user shares
             // them: a server certificate trusted once is trusted by all of them.
-            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "OPC Watch", "pki");
+            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "OpcWatch", "pki");
 
             appCertificateStorePath = Path.Combine(root, "own");
             rejectedCertificateStorePath = Path.Combine(root, "rejected");
