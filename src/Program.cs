@@ -16,6 +16,11 @@ internal static class Program
 
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
+        // An error report has put its message on the status bar and printed the stack trace
+        // before its dialog lookup throws, so the exception is ignored and the message loop goes on.
+        Application.ThreadException += (sender, e) =>
+        {
+        };
         Application.Run(new MainForm2(args.Length > 0 ? args[0] : null));
     }
 }
