@@ -32,7 +32,10 @@ internal sealed class FileTextStore : TextSourceBase
         oldText = ReadFromDiskInternal();
       }
       catch (Exception ex) when (ExceptionExtensions.FailFastOnOutOfMemory(ex))
-      { }
+      {
+        // A text that could not be read must not be replaced by the generator's output.
+        throw;
+      }
       string text = generator.Invoke(oldText);
       WriteToDiskInternal(text);
     }

@@ -104,7 +104,7 @@ internal sealed partial class FileViewerControl : UserControl
     {
         byte[] data = null;
 
-        var dialog = new SaveFileDialog
+        using var dialog = new SaveFileDialog
         {
             AutoUpgradeEnabled = true,
             FileName = this.view.Name,

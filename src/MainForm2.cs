@@ -518,7 +518,7 @@ internal sealed partial class MainForm2 : Form
                         stringBuilder.AppendLine();
                     }
                 }
-                Form form = new Form
+                using Form form = new Form
                 {
                     StartPosition = FormStartPosition.CenterParent
                 };
@@ -698,6 +698,7 @@ internal sealed partial class MainForm2 : Form
                 catch (Exception ex)
                 {
                     statusLabel.Text = Strings.Get(796061416) + ex.Message + Strings.Get(796061255);
+                    requested_opcNodeSet = null;
                 }
             }
         }
@@ -824,7 +825,7 @@ internal sealed partial class MainForm2 : Form
 
     private void OnOpenClick(object sender, EventArgs e)
     {
-        OpenFileDialog openFileDialog = new OpenFileDialog();
+        using OpenFileDialog openFileDialog = new OpenFileDialog();
         openFileDialog.AddExtension = true;
         openFileDialog.AutoUpgradeEnabled = true;
         openFileDialog.CheckFileExists = true;
@@ -912,24 +913,34 @@ internal sealed partial class MainForm2 : Form
     /// <summary>
     /// Reads under the session sync root so no background browse or subscribe runs at the same
     /// time. The grid is bound either to a list or to a single node, and both cases are handled.
-    /// Redraw is held off until all values are in.
+    /// Redraw is held off until all values are in, and turned on again after an error too.
     /// </summary>
     private void OnReadClick(object sender, EventArgs e)
     {
         ControlExtensions.SuspendRedraw(valuesGrid);
-        lock (m_openClient.Value.GetSyncRoot())
+        try
         {
-            if (bindingSource.DataSource is BindingList<FileNodeViewModel>)
+            lock (m_openClient.Value.GetSyncRoot())
             {
-                m_openClient.Value.ReadItems((IEnumerable<FileNodeViewModel>)(BindingList<FileNodeViewModel>)bindingSource.DataSource);
+                if (bindingSource.DataSource is BindingList<FileNodeViewModel>)
+                {
+                    m_openClient.Value.ReadItems((IEnumerable<FileNodeViewModel>)(BindingList<FileNodeViewModel>)bindingSource.DataSource);
+                }
+                else
+                {
+                    m_openClient.Value.ReadItems(new FileNodeViewModel[] { (FileNodeViewModel)bindingSource.DataSource });
+                }
             }
-            else
-            {
-                m_openClient.Value.ReadItems(new FileNodeViewModel[] { (FileNodeViewModel)bindingSource.DataSource });
-            }
+            valuesGrid.Refresh();
         }
-        valuesGrid.Refresh();
-        ControlExtensions.ResumeRedraw(valuesGrid);
+        catch (Exception ex)
+        {
+            ShowError(ex, false);
+        }
+        finally
+        {
+            ControlExtensions.ResumeRedraw(valuesGrid);
+        }
     }
 
     /// <summary>
@@ -1628,8 +1639,9 @@ internal sealed partial class MainForm2 : Form
         CertificatePrompt prompt = new CertificatePrompt();
         prompt.owner = this;
         prompt.validationArgs = e;
-        // Uses the currently selected session, which Connect set to the one being connected.
-        prompt.client = m_openClient.Value.GetClient();
+        // The client that raised the event, since the user may have selected another project since
+        // Connect.
+        prompt.client = (OpcClient)sender;
         OpcCertificateStores certificateStores = prompt.client.CertificateStores;
         prompt.trustedStore = certificateStores.TrustedPeerStore;
         prompt.isTrusted = prompt.trustedStore.Contains(prompt.validationArgs.Certificate);
@@ -1789,14 +1801,14 @@ internal sealed partial class MainForm2 : Form
 
     /// <summary>
     /// Searches the whole tree, depth first, for the first node with the same node id and selects
-    /// it. Only already loaded tree nodes are found; a node whose children were never added cannot
-    /// be reached.
+    /// it; true when one was found. Only already loaded tree nodes are found; a node whose children
+    /// were never added cannot be reached.
     /// </summary>
-    private void SelectTreeNode(TreeNodeCollection dataTable, FileNodeViewModel clientNode)
+    private bool SelectTreeNode(TreeNodeCollection dataTable, FileNodeViewModel clientNode)
     {
         if (clientNode.Node == null)
         {
-            return;
+            return false;
         }
         foreach (TreeNode treeNode in dataTable)
         {
@@ -1804,10 +1816,15 @@ internal sealed partial class MainForm2 : Form
             if (watchNode != null && object.Equals(watchNode.Node.NodeId.Value, clientNode.Node.NodeId.Value))
             {
                 nodeTree.SelectedNode = treeNode;
-                return;
+                return true;
             }
-            SelectTreeNode(treeNode.Nodes, clientNode);
+            // A match below ends the whole search, not only this level.
+            if (SelectTreeNode(treeNode.Nodes, clientNode))
+            {
+                return true;
+            }
         }
+        return false;
     }
 
     private void DisableControls()
@@ -2896,7 +2913,7 @@ internal sealed partial class MainForm2 : Form
             // The dialog type is loaded by name from the Windows Forms assembly and filled in
             // through reflection; a lookup that fails throws here.
             Type dialogType = typeof(Form).Assembly.GetType(typeName);
-            Form dialog = (Form)Activator.CreateInstance(dialogType, new object[] { new PropertyGrid() });
+            using Form dialog = (Form)Activator.CreateInstance(dialogType, new object[] { new PropertyGrid() });
             dialog.TopMost = true;
             dialog.Text = Strings.Get(796051748);
             dialogType.GetProperty(Strings.Get(796054681)).SetValue(dialog, error.Message, null);
@@ -3083,12 +3100,19 @@ internal sealed partial class MainForm2 : Form
         public Action completion;
 
         /// <summary>
-        /// No try block: an exception from SubscribeItem would end the thread before FinishLoad is
-        /// posted, and the form would stay disabled.
+        /// An exception from SubscribeItem is reported, and FinishLoad is posted after it too, so
+        /// the form does not stay disabled.
         /// </summary>
         internal void RunLoad()
         {
-            session.SubscribeItem(node);
+            try
+            {
+                session.SubscribeItem(node);
+            }
+            catch (Exception ex)
+            {
+                owner.ShowError(ex, false);
+            }
             owner.BeginInvoke(completion ?? (completion = new Action(FinishLoad)));
         }
 

@@ -174,7 +174,7 @@ internal static class MessageDialogs
         text = Localizer.Translate(text, null);
 
         return (DialogOutcome)MessageBox.Show(text, caption,
-            (MessageBoxButtons)buttons, MessageBoxIcon.Error, (MessageBoxDefaultButton)defaultButton);
+            (MessageBoxButtons)buttons, MessageBoxIcon.None, (MessageBoxDefaultButton)defaultButton);
     }
 
     public static DialogOutcome ShowMessage(IWin32Window owner, string caption, string text, DialogButtons buttons, DialogDefaultButton defaultButton)
@@ -185,7 +185,7 @@ internal static class MessageDialogs
         return ShowCentered(
             owner,
             () => MessageBox.Show(owner, text, caption,
-                (MessageBoxButtons)buttons, MessageBoxIcon.Error, (MessageBoxDefaultButton)defaultButton));
+                (MessageBoxButtons)buttons, MessageBoxIcon.None, (MessageBoxDefaultButton)defaultButton));
     }
 
     /// <summary>
@@ -255,7 +255,7 @@ internal static class MessageDialogs
         text = Localizer.Translate(text, null);
 
         return (DialogOutcome)MessageBox.Show(text, caption,
-            (MessageBoxButtons)buttons, MessageBoxIcon.Information, (MessageBoxDefaultButton)defaultButton);
+            (MessageBoxButtons)buttons, MessageBoxIcon.Error, (MessageBoxDefaultButton)defaultButton);
     }
 
     public static DialogOutcome ShowError(IWin32Window owner, string caption, string text, DialogButtons buttons, DialogDefaultButton defaultButton)
@@ -266,7 +266,7 @@ internal static class MessageDialogs
         return ShowCentered(
             owner,
             () => MessageBox.Show(owner, text, caption,
-                (MessageBoxButtons)buttons, MessageBoxIcon.Information, (MessageBoxDefaultButton)defaultButton));
+                (MessageBoxButtons)buttons, MessageBoxIcon.Error, (MessageBoxDefaultButton)defaultButton));
     }
 
     /// <summary>
@@ -336,7 +336,7 @@ internal static class MessageDialogs
         text = Localizer.Translate(text, null);
 
         return (DialogOutcome)MessageBox.Show(text, caption,
-            (MessageBoxButtons)buttons, MessageBoxIcon.Warning, (MessageBoxDefaultButton)defaultButton);
+            (MessageBoxButtons)buttons, MessageBoxIcon.Information, (MessageBoxDefaultButton)defaultButton);
     }
 
     public static DialogOutcome ShowInformation(IWin32Window owner, string caption, string text, DialogButtons buttons, DialogDefaultButton defaultButton)
@@ -347,7 +347,7 @@ internal static class MessageDialogs
         return ShowCentered(
             owner,
             () => MessageBox.Show(owner, text, caption,
-                (MessageBoxButtons)buttons, MessageBoxIcon.Warning, (MessageBoxDefaultButton)defaultButton));
+                (MessageBoxButtons)buttons, MessageBoxIcon.Information, (MessageBoxDefaultButton)defaultButton));
     }
 
     /// <summary>
@@ -425,7 +425,7 @@ internal static class MessageDialogs
         text = Localizer.Translate(text, null);
 
         return (DialogOutcome)MessageBox.Show(text, caption,
-            (MessageBoxButtons)buttons, MessageBoxIcon.Question, (MessageBoxDefaultButton)defaultButton);
+            (MessageBoxButtons)buttons, MessageBoxIcon.Warning, (MessageBoxDefaultButton)defaultButton);
     }
 
     public static DialogOutcome ShowWarning(IWin32Window owner, string caption, string text, DialogButtons buttons, DialogDefaultButton defaultButton)
@@ -436,7 +436,7 @@ internal static class MessageDialogs
         return ShowCentered(
             owner,
             () => MessageBox.Show(owner, text, caption,
-                (MessageBoxButtons)buttons, MessageBoxIcon.Question, (MessageBoxDefaultButton)defaultButton));
+                (MessageBoxButtons)buttons, MessageBoxIcon.Warning, (MessageBoxDefaultButton)defaultButton));
     }
 
     /// <summary>

@@ -275,9 +275,13 @@ public sealed class NamedValueConverter<T> : StringConverter where T : new()
 
     {
 
-        // For a value that is not a string, `as` yields null, and ContainsKey throws
-        // ArgumentNullException on a null key rather than returning false.
-        return this.strings.ContainsKey(value as string);
+        // A typed value is looked up among the values, a name among the names; null and any other
+        // object are not valid.
+        if (value is T)
+        {
+            return this.values.ContainsKey((T)value);
+        }
+        return value is string && this.strings.ContainsKey((string)value);
 
     }
 

@@ -135,7 +135,8 @@ internal sealed class WatchSession
     /// <summary>Kết nối.</summary>
     public void StartConnect()
     {
-        if (_opcClient.State != OpcClientState.Disconnected && _opcClient.State != OpcClientState.Disconnecting)
+        // Only a client that never connected, or one that has disconnected, starts a connect.
+        if (_opcClient.State == OpcClientState.Disconnected || _opcClient.State == default(OpcClientState))
         {
             // Connecting runs on its own thread so that the caller is not blocked while the client
             // connects.

@@ -114,6 +114,32 @@ public class ConnectionTests : IClassFixture<StandInServer>, IDisposable
             // The trusted peer store now holds the certificate: no prompt blocks the next connect.
             host.Click("connectButton");
             Assert.True(StandInServer.WaitUntil(() => State(host, project) == OpcClientState.Connected && HasRootFolders(host, project)));
+
+            // A session whose client has disconnected connects again.
+            host.Click("disconnectButton");
+            Assert.True(StandInServer.WaitUntil(() => State(host, project) == OpcClientState.Disconnected));
+            host.Invoke(() => host.Get<Dictionary<WatchProject, WatchSession>>("m_openClients")[(WatchProject)project.Tag].StartConnect());
+            Assert.True(StandInServer.WaitUntil(() => State(host, project) == OpcClientState.Connected));
+        }
+    }
+
+    [Fact]
+    public void CertificatePromptServesTheConnectingProjectWhenAnotherIsSelected()
+    {
+        using (MainWindowHost host = new MainWindowHost(this.ProjectsFile(false, this.server.Address, this.server.Address)))
+        {
+            TreeNode connecting = Project(host, 0);
+            TreeNode other = Project(host, 1);
+            Task<string[]> prompts = Task.Run(() => new[] { Dialogs.AnswerMessageBox(DialogResult.Yes).Result, Dialogs.AnswerMessageBox(DialogResult.No).Result });
+            // The user selects the other, never connected project while the first one connects.
+            host.Invoke(() =>
+            {
+                connecting.Expand();
+                host.Get<TreeView>("nodeTree").SelectedNode = other;
+            });
+
+            Assert.Equal(string.Format(Icons.TrustPeerQuestion(), this.server.Address), prompts.Result[1]);
+            Assert.True(StandInServer.WaitUntil(() => HasRootFolders(host, connecting)));
         }
     }
 

@@ -36,6 +36,7 @@ namespace Lorvirix.Windows.Forms
     private string licenseSupportUpdateInfoText;
     private string licensesText;
     private string licensedToText;
+    private string productInfoText;
 
     public AboutView()
     {
@@ -416,6 +417,7 @@ namespace Lorvirix.Windows.Forms
       this.licenseSerialNumberText = this.licenseeSerialNumberLabel.Text;
       this.licenseSupportUpdateInfoText = this.licenseeSupportUpdateInfoLabel.Text;
       this.licensesText = this.licenseeLicensesLabel.Text;
+      this.productInfoText = this.productInfoLabel.Text;
 
       this.Text = String.Format(System.Globalization.CultureInfo.CurrentCulture, this.Text, this.GetInfo()?.GetProductName());
       this.partnerLabel.Text = this.GetInfo()?.GetDescription();
@@ -461,8 +463,10 @@ namespace Lorvirix.Windows.Forms
 
     private void ConfigureProductInfoView()
     {
-      // Limited mode swaps in a shorter template before formatting. Both templates take the same
-      // four arguments: name, license name, version and year.
+      // Each pass formats from the captured template. Limited mode swaps in a shorter template
+      // before formatting. Both templates take the same four arguments: name, license name,
+      // version and year.
+      this.productInfoLabel.Text = this.productInfoText;
       if (this.GetInfo()?.GetOptions() == AboutOptions.Limited)
       {
         this.productInfoLabel.Text = "{0} <{1}>" + Environment.NewLine + "<Lorvirix Automation GmbH & Co. KG>" + Environment.NewLine + "<{2}>" + Environment.NewLine + "<{3}>";
