@@ -951,7 +951,7 @@ internal sealed partial class MainForm2 : Form
     {
         try
         {
-            SaveFileDialog saveFileDialog_watchFiles = new SaveFileDialog();
+            using SaveFileDialog saveFileDialog_watchFiles = new SaveFileDialog();
             saveFileDialog_watchFiles.AddExtension = true;
             saveFileDialog_watchFiles.AutoUpgradeEnabled = true;
             saveFileDialog_watchFiles.DefaultExt = Strings.Get(796061448);
