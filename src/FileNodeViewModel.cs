@@ -187,7 +187,7 @@ internal sealed class FileNodeViewModel : ObservableBase
 
     /// <summary>
     /// A node that can have children gets an empty placeholder child, so the tree shows an expand
-    /// arrow and the first expand loads the real children (MainForm2.OnTreeBeforeExpand).
+    /// arrow and the first expand loads the real children (MainWindow.OnTreeBeforeExpand).
     /// Elements, methods (whose arguments are not shown in the tree) and properties without
     /// children get none.
     /// </summary>
@@ -253,7 +253,7 @@ internal sealed class FileNodeViewModel : ObservableBase
     }
 
     /// <summary>
-    /// Index 0 is the placeholder's image and 8 the project's (MainForm2.AddProject); the
+    /// Index 0 is the placeholder's image and 8 the project's (MainWindow.AddProject); the
     /// categories take 1 to 7 in declaration order and the type and view nodes, which have no
     /// category of their own, 9 to 13 by node class.
     /// </summary>

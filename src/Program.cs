@@ -21,6 +21,6 @@ internal static class Program
         Application.ThreadException += (sender, e) =>
         {
         };
-        Application.Run(new MainForm2(args.Length > 0 ? args[0] : null));
+        Application.Run(new MainWindow(args.Length > 0 ? args[0] : null));
     }
 }

@@ -16,16 +16,16 @@ public class AboutTests
     [Fact]
     public void AboutShowsProductNameAndVersion()
     {
-        Assembly program = typeof(MainForm2).Assembly;
+        Assembly program = typeof(MainWindow).Assembly;
         Thread thread = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(program.Location));
         thread.SetApartmentState(ApartmentState.STA);
         thread.IsBackground = true;
         thread.Start();
         Form main = null;
-        Assert.True(StandInServer.WaitUntil(() => (main = OpenForm("MainForm2")) != null, 30000));
+        Assert.True(StandInServer.WaitUntil(() => (main = OpenForm("MainWindow")) != null, 30000));
         try
         {
-            ToolStripItem about = (ToolStripItem)typeof(MainForm2).GetField("copyButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
+            ToolStripItem about = (ToolStripItem)typeof(MainWindow).GetField("copyButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
             // The click returns once the modal dialog has closed.
             Task click = Task.Run(() => main.Invoke(new Action(about.PerformClick)));
             Form view = null;

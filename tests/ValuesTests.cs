@@ -278,7 +278,7 @@ public class ValuesTests : IClassFixture<StandInServer>
     private static string CopyFromMenu(MainWindowHost host, string child, string menuItem)
     {
         TreeNode node = host.Select("Objects", "Machine", child);
-        host.Invoke(() => typeof(MainForm2).GetMethod("OnTreeNodeMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+        host.Invoke(() => typeof(MainWindow).GetMethod("OnTreeNodeMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(host.Form, new object[] { host.Get<TreeView>("nodeTree"), new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0) }));
         host.Click(menuItem);
         host.Invoke(() => host.Get<ContextMenuStrip>("nodeMenu").Close());
@@ -304,7 +304,7 @@ public class ValuesTests : IClassFixture<StandInServer>
                 // The list changes while the UI thread opens the window.
                 try
                 {
-                    return Application.OpenForms.Cast<Form>().ToArray().Any(form => !(form is MainForm2) && (bool)form.Invoke((Func<bool>)(() =>
+                    return Application.OpenForms.Cast<Form>().ToArray().Any(form => !(form is MainWindow) && (bool)form.Invoke((Func<bool>)(() =>
                     {
                         TextBox box = form.Controls.OfType<TextBox>().FirstOrDefault();
                         if (box == null || !form.Visible)

@@ -35,7 +35,7 @@ namespace OpcWatch
         /// <summary>
         /// Builds the identity for a new client; the password is only used with a user name.
         /// </summary>
-        public OpcUserIdentity CreateUserIdentitiy()
+        public OpcUserIdentity CreateUserIdentity()
         {
             if (String.IsNullOrEmpty(userName))
             {

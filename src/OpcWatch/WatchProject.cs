@@ -458,7 +458,7 @@ namespace OpcWatch
             {
                 // Throws when userIdentity is null or cannot build an identity; the cause is kept
                 // as the inner exception and the client built so far is not returned.
-                client.Security.UserIdentity = userIdentity.CreateUserIdentitiy();
+                client.Security.UserIdentity = userIdentity.CreateUserIdentity();
             }
             catch (Exception ex)
             {

@@ -18,7 +18,7 @@ internal sealed class MainWindowHost : IDisposable
         ManualResetEvent shown = new ManualResetEvent(false);
         this.thread = new Thread(() =>
         {
-            this.Form = new MainForm2(fileName);
+            this.Form = new MainWindow(fileName);
             this.Form.Shown += (sender, e) => shown.Set();
             Application.Run(this.Form);
         });
@@ -31,7 +31,7 @@ internal sealed class MainWindowHost : IDisposable
         }
     }
 
-    public MainForm2 Form { get; private set; }
+    public MainWindow Form { get; private set; }
 
     /// <summary>
     /// Runs the action on the UI thread and waits for it.
@@ -51,7 +51,7 @@ internal sealed class MainWindowHost : IDisposable
     /// </summary>
     public T Get<T>(string fieldName)
     {
-        FieldInfo field = typeof(MainForm2).GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        FieldInfo field = typeof(MainWindow).GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
         return (T)field.GetValue(this.Form);
     }
 

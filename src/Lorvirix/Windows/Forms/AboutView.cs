@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Lorvirix.Windows.Forms
 {
   [System.Reflection.Obfuscation(StripAfterObfuscation = false)]
-  internal class AboutView : MainForm
+  internal class AboutView : ProductForm
   {
     private System.ComponentModel.IContainer components;
     private System.Windows.Forms.Label licenseeSerialNumberLabel;

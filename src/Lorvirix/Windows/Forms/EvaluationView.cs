@@ -8,7 +8,7 @@ using System.Windows.Forms;
 namespace Lorvirix.Windows.Forms
 {
     [Obfuscation(StripAfterObfuscation = false)]
-    class EvaluationView : MainForm
+    class EvaluationView : ProductForm
     {
         private IContainer components;
         private Label infoLabel;

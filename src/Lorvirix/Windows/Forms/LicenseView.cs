@@ -8,7 +8,7 @@ using System.Windows.Forms;
 namespace Lorvirix.Windows.Forms
 {
 	[System.Reflection.Obfuscation(StripAfterObfuscation = false)]
-	internal class LicenseView : MainForm
+	internal class LicenseView : ProductForm
 	{
 		private System.ComponentModel.IContainer components;
 		private PictureBox productIconPictureBox;
@@ -413,7 +413,7 @@ namespace Lorvirix.Windows.Forms
 			{
 				if (license != null)
 				{
-					using (WaitCursor2.Begin(this.copyMachineCodeButton))
+					using (WaitCursor.Begin(this.copyMachineCodeButton))
 					{
 						string machineCode;
 						try
@@ -459,13 +459,13 @@ namespace Lorvirix.Windows.Forms
 				if (license != null)
 				{
 					if (MessageBox.Show(Localizer.Translate("Do you really want to remove the current license?", null), ApplicationPathProvider.GetApplicationName() ?? this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-						using (WaitCursor2.Begin(this.removeLicenseButton))
+						using (WaitCursor.Begin(this.removeLicenseButton))
 							this.RemoveLicense();
 				}
 			}
 			else if ((sender == this.acceptButton) && (license != null))
 			{
-				using (WaitCursor2.Begin(this.acceptButton))
+				using (WaitCursor.Begin(this.acceptButton))
 					this.canCloseView = this.ApplyLicense(this.licenseCodeValueTextBox.Text);
 			}
 

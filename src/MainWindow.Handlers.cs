@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
-internal sealed partial class MainForm2 : Form
+internal sealed partial class MainWindow : Form
 {
     private sealed partial class CachedDelegates
     {
@@ -102,14 +102,14 @@ internal sealed partial class MainForm2 : Form
         /// <summary>
         /// Runs on a worker thread. The children are loaded under the session sync root; the tree
         /// node is filled and expanded afterwards on the UI thread by FinishExpand, which gets the
-        /// fill action through a NodeSelectionState.
+        /// fill action through an ExpandCompletion.
         /// </summary>
         internal void RunExpand()
         {
             try
             {
-                NodeSelectionState selection = new NodeSelectionState();
-                selection.expandState = this;
+                ExpandCompletion completion = new ExpandCompletion();
+                completion.expandState = this;
                 lock (session.GetSyncRoot())
                 {
                     // A double click selects and expands at once; the browse the selection started
@@ -118,11 +118,11 @@ internal sealed partial class MainForm2 : Form
                     {
                         Action refresh;
                         owner.LoadChildren(session, eventArgs.Node, node, out refresh);
-                        Volatile.Write(ref selection.state, (object)refresh);
+                        Volatile.Write(ref completion.state, (object)refresh);
                         node.NodesAlreadyBrowsed = true;
                     }
                 }
-                owner.BeginInvoke(new Action<NodeSelectionState>(FinishExpand), selection);
+                owner.BeginInvoke(new Action<ExpandCompletion>(FinishExpand), completion);
             }
             catch (Exception ex)
             {
@@ -136,10 +136,10 @@ internal sealed partial class MainForm2 : Form
         /// expanded again to show the children. Without a fill action (the children were loaded
         /// by another browse) the node is filled from the model.
         /// </summary>
-        private void FinishExpand(NodeSelectionState selection)
+        private void FinishExpand(ExpandCompletion completion)
         {
-            selection.expandState.worker.Join();
-            Action refresh = Volatile.Read(ref selection.state) as Action;
+            completion.expandState.worker.Join();
+            Action refresh = Volatile.Read(ref completion.state) as Action;
             if (refresh != null)
             {
                 refresh.Invoke();

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 /// <summary>
 /// Shows the wait cursor over a control while a using block runs.
 /// </summary>
-internal static class WaitCursor2
+internal static class WaitCursor
 {
     /// <summary>
     /// Sets the wait cursor on the control; disposing the result puts its former cursor back.

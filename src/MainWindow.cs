@@ -16,7 +16,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 
-internal sealed partial class MainForm2 : Form
+internal sealed partial class MainWindow : Form
 {
     private KeyValuePair<WatchProject, WatchSession> m_openClient;
     private Dictionary<WatchProject, WatchSession> m_openClients;
@@ -121,7 +121,7 @@ internal sealed partial class MainForm2 : Form
     /// <summary>
     /// fileName may be null; then no projects are loaded at start.
     /// </summary>
-    public MainForm2(string fileName)
+    public MainWindow(string fileName)
     {
         InitializeComponent();
         propertyGrid.LineColor = SystemColors.InactiveBorder;
@@ -432,8 +432,8 @@ internal sealed partial class MainForm2 : Form
 
     private void OnNewProjectClick(object sender, EventArgs e)
     {
-        WatchProject requested_Project = new WatchProject();
-        AddProject(requested_Project);
+        WatchProject project = new WatchProject();
+        AddProject(project);
     }
 
     /// <summary>
@@ -566,23 +566,23 @@ internal sealed partial class MainForm2 : Form
     private void OnCopyCodeClick(object sender, EventArgs e)
     {
         object tag = nodeMenu.Tag;
-        if (tag is ValueTuple<WatchProject, FileNodeViewModel> contextMenu_tuple)
+        if (tag is ValueTuple<WatchProject, FileNodeViewModel> target)
         {
-            OpcNodeInfo node = contextMenu_tuple.Item2.Node;
+            OpcNodeInfo node = target.Item2.Node;
             try
             {
                 OpcNodeCategory category = node.Category;
                 if (node is OpcMethodNodeInfo)
                 {
-                    CopyMethod(contextMenu_tuple.Item1, contextMenu_tuple.Item2);
+                    CopyMethod(target.Item1, target.Item2);
                 }
                 else if (category == OpcNodeCategory.ObjectType)
                 {
-                    CopyObjectType(contextMenu_tuple.Item1, contextMenu_tuple.Item2);
+                    CopyObjectType(target.Item1, target.Item2);
                 }
                 else if (category == OpcNodeCategory.Variable || category == OpcNodeCategory.DataType)
                 {
-                    CopyDataType(contextMenu_tuple.Item1, contextMenu_tuple.Item2);
+                    CopyDataType(target.Item1, target.Item2);
                 }
             }
             catch (Exception ex)
@@ -615,9 +615,9 @@ internal sealed partial class MainForm2 : Form
     /// </summary>
     private void OnConvertNodeSetClick(object sender, EventArgs e)
     {
-        string requested_filename;
+        string nodeSetName;
         OpcNodeSet opcNodeSet;
-        if (!OpenNodeSet(out requested_filename, out opcNodeSet))
+        if (!OpenNodeSet(out nodeSetName, out opcNodeSet))
         {
             return;
         }
@@ -633,7 +633,7 @@ internal sealed partial class MainForm2 : Form
             saveFileDialog.FilterIndex = 0;
             // The suggested name is the loaded file's name with a suffix added, so the source file
             // is not overwritten by default.
-            saveFileDialog.FileName = requested_filename + Strings.Get(796061205);
+            saveFileDialog.FileName = nodeSetName + Strings.Get(796061205);
             if (saveFileDialog.ShowDialog() != DialogResult.OK)
             {
                 return;
@@ -666,43 +666,43 @@ internal sealed partial class MainForm2 : Form
     /// Returns true only when the file loaded and has a data type system. On a load error or a
     /// missing type system, the out node set is null and the status bar says why.
     /// </summary>
-    private bool OpenNodeSet(out string requested_filename, out OpcNodeSet requested_opcNodeSet)
+    private bool OpenNodeSet(out string nodeSetName, out OpcNodeSet nodeSet)
     {
-        requested_filename = null;
-        requested_opcNodeSet = null;
-        using (OpenFileDialog openFileDialog_nodeInfo = new OpenFileDialog())
+        nodeSetName = null;
+        nodeSet = null;
+        using (OpenFileDialog openFileDialog = new OpenFileDialog())
         {
-            openFileDialog_nodeInfo.AddExtension = true;
-            openFileDialog_nodeInfo.AutoUpgradeEnabled = true;
-            openFileDialog_nodeInfo.CheckFileExists = true;
-            openFileDialog_nodeInfo.DefaultExt = Strings.Get(796061279);
-            openFileDialog_nodeInfo.Filter = Strings.Get(796061266);
-            openFileDialog_nodeInfo.Title = Strings.Get(796061297);
-            openFileDialog_nodeInfo.RestoreDirectory = true;
-            if (openFileDialog_nodeInfo.ShowDialog() == DialogResult.OK)
+            openFileDialog.AddExtension = true;
+            openFileDialog.AutoUpgradeEnabled = true;
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.DefaultExt = Strings.Get(796061279);
+            openFileDialog.Filter = Strings.Get(796061266);
+            openFileDialog.Title = Strings.Get(796061297);
+            openFileDialog.RestoreDirectory = true;
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string fileName = openFileDialog_nodeInfo.FileName;
-                requested_filename = Path.GetFileNameWithoutExtension(fileName);
+                string fileName = openFileDialog.FileName;
+                nodeSetName = Path.GetFileNameWithoutExtension(fileName);
                 statusLabel.Text = Strings.Get(796061340) + fileName + Strings.Get(796053729);
                 statusLabel.Owner.Refresh();
                 try
                 {
-                    requested_opcNodeSet = OpcNodeSet.Load(fileName);
-                    statusLabel.Text = Strings.Get(796061356) + requested_filename + Strings.Get(796061372);
-                    if (requested_opcNodeSet.GetDataTypeSystem() == null)
+                    nodeSet = OpcNodeSet.Load(fileName);
+                    statusLabel.Text = Strings.Get(796061356) + nodeSetName + Strings.Get(796061372);
+                    if (nodeSet.GetDataTypeSystem() == null)
                     {
-                        statusLabel.Text = Strings.Get(796054022) + requested_filename + Strings.Get(796061388);
-                        requested_opcNodeSet = null;
+                        statusLabel.Text = Strings.Get(796054022) + nodeSetName + Strings.Get(796061388);
+                        nodeSet = null;
                     }
                 }
                 catch (Exception ex)
                 {
                     statusLabel.Text = Strings.Get(796061416) + ex.Message + Strings.Get(796061255);
-                    requested_opcNodeSet = null;
+                    nodeSet = null;
                 }
             }
         }
-        return requested_opcNodeSet != null;
+        return nodeSet != null;
     }
 
     /// <summary>
@@ -842,7 +842,7 @@ internal sealed partial class MainForm2 : Form
     /// Projects are read from an XML list and added one after another. A bad file shows an error
     /// and adds nothing, since deserializing finishes before any AddProject.
     /// </summary>
-    private void ImportProjects(string requested_filename)
+    private void ImportProjects(string fileName)
     {
         try
         {
@@ -851,7 +851,7 @@ internal sealed partial class MainForm2 : Form
             {
                 typeof(WatchProject)
             });
-            using (XmlReader reader = XDocument.Load(requested_filename).CreateReader())
+            using (XmlReader reader = XDocument.Load(fileName).CreateReader())
             {
                 list = (List<WatchProject>)xmlSerializer.Deserialize(reader);
             }
@@ -951,15 +951,15 @@ internal sealed partial class MainForm2 : Form
     {
         try
         {
-            using SaveFileDialog saveFileDialog_watchFiles = new SaveFileDialog();
-            saveFileDialog_watchFiles.AddExtension = true;
-            saveFileDialog_watchFiles.AutoUpgradeEnabled = true;
-            saveFileDialog_watchFiles.DefaultExt = Strings.Get(796061448);
-            saveFileDialog_watchFiles.FileName = Strings.Get(796061538);
-            saveFileDialog_watchFiles.Filter = Strings.Get(796061469);
-            saveFileDialog_watchFiles.OverwritePrompt = true;
-            saveFileDialog_watchFiles.Title = Strings.Get(796061552);
-            if (saveFileDialog_watchFiles.ShowDialog() == DialogResult.OK)
+            using SaveFileDialog saveFileDialog = new SaveFileDialog();
+            saveFileDialog.AddExtension = true;
+            saveFileDialog.AutoUpgradeEnabled = true;
+            saveFileDialog.DefaultExt = Strings.Get(796061448);
+            saveFileDialog.FileName = Strings.Get(796061538);
+            saveFileDialog.Filter = Strings.Get(796061469);
+            saveFileDialog.OverwritePrompt = true;
+            saveFileDialog.Title = Strings.Get(796061552);
+            if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
                 XDocument xDocument = new XDocument();
                 List<WatchProject> list = new List<WatchProject>();
@@ -975,7 +975,7 @@ internal sealed partial class MainForm2 : Form
                 {
                     xmlSerializer.Serialize(w, list);
                 }
-                xDocument.Save(saveFileDialog_watchFiles.FileName);
+                xDocument.Save(saveFileDialog.FileName);
             }
         }
         catch (Exception ex)
@@ -1330,16 +1330,16 @@ internal sealed partial class MainForm2 : Form
     /// expand goes through OnTreeBeforeExpand and can start the connect. Image index 8 is the
     /// project icon in treeImages.
     /// </summary>
-    private void AddProject(WatchProject requested_Project)
+    private void AddProject(WatchProject project)
     {
-        m_openClients.Add(requested_Project, null);
-        TreeNode treeNode__project = new TreeNode(requested_Project.ToString());
-        treeNode__project.ImageIndex = 8;
-        treeNode__project.Tag = requested_Project;
+        m_openClients.Add(project, null);
+        TreeNode projectNode = new TreeNode(project.ToString());
+        projectNode.ImageIndex = 8;
+        projectNode.Tag = project;
         TreeNode placeholder = new TreeNode(Strings.Get(796054582));
         placeholder.ImageIndex = 0;
-        treeNode__project.Nodes.Add(placeholder);
-        nodeTree.Nodes.Add(treeNode__project);
+        projectNode.Nodes.Add(placeholder);
+        nodeTree.Nodes.Add(projectNode);
         // Selecting the new node triggers OnTreeAfterSelect, which makes it the current project.
         nodeTree.SelectedNode = nodeTree.Nodes[nodeTree.Nodes.Count - 1];
         closeProjectButton.Enabled = true;
@@ -1508,18 +1508,18 @@ internal sealed partial class MainForm2 : Form
     private void OnCopyIdMenuClick(object sender, EventArgs e)
     {
         object tag = nodeMenu.Tag;
-        if (tag is ValueTuple<WatchProject, FileNodeViewModel> contextMenu_tuple)
+        if (tag is ValueTuple<WatchProject, FileNodeViewModel> target)
         {
-            CopyNodeIds(new FileNodeViewModel[] { contextMenu_tuple.Item2 });
+            CopyNodeIds(new FileNodeViewModel[] { target.Item2 });
         }
     }
 
     private void OnCopyValueMenuClick(object sender, EventArgs e)
     {
         object tag = nodeMenu.Tag;
-        if (tag is ValueTuple<WatchProject, FileNodeViewModel> contextMenu_tuple)
+        if (tag is ValueTuple<WatchProject, FileNodeViewModel> target)
         {
-            CopyValues(new FileNodeViewModel[] { contextMenu_tuple.Item2 });
+            CopyValues(new FileNodeViewModel[] { target.Item2 });
         }
     }
 
@@ -1699,7 +1699,7 @@ internal sealed partial class MainForm2 : Form
     /// </summary>
     private void ShowNode(WatchSession session, FileNodeViewModel node)
     {
-        ConnectWorker loader = new ConnectWorker();
+        LoadWorker loader = new LoadWorker();
         loader.session = session;
         loader.node = node;
         loader.owner = this;
@@ -1971,11 +1971,11 @@ internal sealed partial class MainForm2 : Form
     /// Can be called from any thread. From a worker thread it uses Invoke, so the calling thread
     /// waits until the dialog is closed.
     /// </summary>
-    protected void ShowError(Exception error, bool reconnectAfter)
+    protected void ShowError(Exception error, bool disconnectAfter)
     {
         ErrorReporter reporter = new ErrorReporter();
         reporter.owner = this;
-        reporter.reconnectAfter = reconnectAfter;
+        reporter.disconnectAfter = disconnectAfter;
         reporter.error = error;
         Action action = new Action(reporter.ShowErrorDialog);
         if (InvokeRequired)
@@ -2032,7 +2032,7 @@ internal sealed partial class MainForm2 : Form
         components = new Container();
         StatusStrip statusStrip;
         ToolStrip treeToolStrip;
-        ComponentResourceManager resources = new ComponentResourceManager(typeof(MainForm2));
+        ComponentResourceManager resources = new ComponentResourceManager(typeof(MainWindow));
         DataGridViewCellStyle alternatingRowStyle = new DataGridViewCellStyle();
         DataGridViewCellStyle imageCellStyle = new DataGridViewCellStyle();
         statusLabel = new ToolStripStatusLabel();
@@ -2876,7 +2876,7 @@ internal sealed partial class MainForm2 : Form
             }
             catch (Exception ex)
             {
-                // Errors are reported with reconnectAfter true, so a failed browse on a connected
+                // Errors are reported with disconnectAfter true, so a failed browse on a connected
                 // session disconnects it.
                 selectState.owner.ShowError(ex, true);
             }
@@ -2885,12 +2885,12 @@ internal sealed partial class MainForm2 : Form
 
     private sealed class ErrorReporter
     {
-        public MainForm2 owner;
-        public bool reconnectAfter;
+        public MainWindow owner;
+        public bool disconnectAfter;
         public Exception error;
 
         /// <summary>
-        /// If reconnectAfter is true and the session is connected, it is disconnected, and the
+        /// If disconnectAfter is true and the session is connected, it is disconnected, and the
         /// disconnect events update the UI. If there is no connection, the UI is put into the
         /// disconnected state right away.
         /// </summary>
@@ -2898,7 +2898,7 @@ internal sealed partial class MainForm2 : Form
         {
             if (owner.m_openClient.Value != null && owner.m_openClient.Value.GetClient() != null
                 && (owner.m_openClient.Value.GetClient().State == OpcClientState.Connected || owner.m_openClient.Value.GetClient().State == OpcClientState.Reconnected)
-                && reconnectAfter)
+                && disconnectAfter)
             {
                 owner.m_openClient.Value.Disconnect();
             }
@@ -2964,7 +2964,7 @@ internal sealed partial class MainForm2 : Form
     /// </summary>
     private sealed class SessionHandlers
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public KeyValuePair<WatchProject, WatchSession> session;
 
         internal void HandleSessionConnected(object sender, EventArgs e)
@@ -2983,7 +2983,7 @@ internal sealed partial class MainForm2 : Form
     /// </summary>
     private sealed class ChildRefresher
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public TreeNode node;
         public FileNodeViewModel target;
 
@@ -3001,7 +3001,7 @@ internal sealed partial class MainForm2 : Form
     /// </summary>
     private sealed class CertificatePrompt
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public OpcCertificateValidationFailedEventArgs validationArgs;
         public bool isTrusted;
         public OpcClient client;
@@ -3035,7 +3035,7 @@ internal sealed partial class MainForm2 : Form
     private sealed class SessionRefreshWorker
     {
         public KeyValuePair<WatchProject, WatchSession> session;
-        public MainForm2 owner;
+        public MainWindow owner;
         public Thread worker;
         public Action completion;
 
@@ -3067,16 +3067,16 @@ internal sealed partial class MainForm2 : Form
         internal void UpdateTree()
         {
             worker.Join();
-            TreeNode treeNode_ = new TreeNode();
+            TreeNode detachedNode = new TreeNode();
             if (session.Value.GetRootItems().Count != 0)
             {
-                owner.FillTreeNode(treeNode_, session.Value.GetRootItems());
+                owner.FillTreeNode(detachedNode, session.Value.GetRootItems());
             }
             TreeNode treeNode = owner.FindProjectNode(session);
             if (treeNode != null)
             {
                 treeNode.Nodes.Clear();
-                foreach (TreeNode node in treeNode_.Nodes)
+                foreach (TreeNode node in detachedNode.Nodes)
                 {
                     treeNode.Nodes.Add(node);
                 }
@@ -3091,11 +3091,11 @@ internal sealed partial class MainForm2 : Form
         }
     }
 
-    private sealed class ConnectWorker
+    private sealed class LoadWorker
     {
         public WatchSession session;
         public FileNodeViewModel node;
-        public MainForm2 owner;
+        public MainWindow owner;
         public Thread worker;
         public Action completion;
 
@@ -3130,7 +3130,7 @@ internal sealed partial class MainForm2 : Form
 
     private sealed partial class LiveUpdateWorker
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public FileNodeViewModel node;
         public bool liveUpdate;
         public Thread thread;
@@ -3139,14 +3139,14 @@ internal sealed partial class MainForm2 : Form
 
     private sealed partial class SessionStatusState
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public KeyValuePair<WatchProject, WatchSession> session;
     }
 
     private sealed partial class ExpandWorker
     {
         public FileNodeViewModel node;
-        public MainForm2 owner;
+        public MainWindow owner;
         public TreeViewCancelEventArgs eventArgs;
         public WatchSession session;
         public Thread worker;
@@ -3154,11 +3154,11 @@ internal sealed partial class MainForm2 : Form
 
     private sealed partial class SessionDisconnectState
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public KeyValuePair<WatchProject, WatchSession> session;
     }
 
-    private sealed class NodeSelectionState
+    private sealed class ExpandCompletion
     {
         public object state;
         public ExpandWorker expandState;
@@ -3166,7 +3166,7 @@ internal sealed partial class MainForm2 : Form
 
     private sealed partial class NodeSelectState
     {
-        public MainForm2 owner;
+        public MainWindow owner;
         public TreeViewEventArgs eventArgs;
         public TreeView tree;
         public FileNodeViewModel node;

@@ -1,12 +1,12 @@
 using System;
 using System.Windows.Forms;
 
-class MainForm : MainForm3
+class ProductForm : BaseForm
 {
     private ProductInfo info;
 
     // Methods
-    public MainForm()
+    public ProductForm()
     {
         // Values read from the entry assembly may be missing; only null ones fall back to the
         // Application values.
