@@ -9,7 +9,7 @@ using Xunit;
 public class AboutTests
 {
     /// <summary>
-    /// Job 20: the main window passes no name of its own (its title is hidden), so the dialog shows
+    /// The main window passes no name of its own (its title is hidden), so the dialog shows
     /// the name and version the started program's assembly declares. The program is started as
     /// the user starts it, through Program.Main, since the dialog reads the entry assembly.
     /// </summary>

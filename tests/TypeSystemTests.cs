@@ -22,7 +22,7 @@ public class TypeSystemTests : IClassFixture<StandInServer>
     }
 
     /// <summary>
-    /// Job 12: each kind of node goes to its own generator; the code names the type's fields or
+    /// Each kind of node goes to its own generator; the code names the type's fields or
     /// the method's arguments and calls the method on its owner.
     /// </summary>
     [Theory]
@@ -56,7 +56,7 @@ public class TypeSystemTests : IClassFixture<StandInServer>
     }
 
     /// <summary>
-    /// Job 13: the save dialog's extension picks the format by a hidden text; with it empty every
+    /// The save dialog's extension picks the format by a hidden text; with it empty every
     /// name ends with it, so the node set is written whatever the user types.
     /// </summary>
     [Fact]
@@ -83,7 +83,7 @@ public class TypeSystemTests : IClassFixture<StandInServer>
     }
 
     /// <summary>
-    /// Job 14: the loaded node set is written again with its data types and type items.
+    /// The loaded node set is written again with its data types and type items.
     /// </summary>
     [Fact]
     public void ConvertWritesTheNodeSetAgain()

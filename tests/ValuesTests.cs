@@ -14,7 +14,7 @@ using OpcWatch;
 using Xunit;
 
 /// <summary>
-/// Jobs 5 to 11, 17 and 18: the Values page of a connected project, driven through the main
+/// The Values page of a connected project, driven through the main
 /// window's tree, buttons and menus. The tests share one server; each reads what it needs from the
 /// server first, so their order does not matter.
 /// </summary>
