@@ -13,6 +13,6 @@ internal static class ButtonExtensions
         // The shield is only drawn on a button that uses the system style.
         button.FlatStyle = FlatStyle.System;
 
-        WindowNative.CallNextHook(button.Handle, BCM_SETSHIELD, IntPtr.Zero, (IntPtr)(visible ? 1 : 0));
+        WindowNative.SendMessage(button.Handle, BCM_SETSHIELD, IntPtr.Zero, (IntPtr)(visible ? 1 : 0));
     }
 }
