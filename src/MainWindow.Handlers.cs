@@ -83,7 +83,7 @@ internal sealed partial class MainWindow : Form
         }
     }
 
-    private sealed partial class SessionStatusState
+    private sealed partial class SessionConnectedState
     {
         /// <summary>
         /// Runs on the UI thread once the session is connected: shows the connected state and
@@ -118,7 +118,7 @@ internal sealed partial class MainWindow : Form
                     {
                         Action refresh;
                         owner.LoadChildren(session, eventArgs.Node, node, out refresh);
-                        Volatile.Write(ref completion.state, (object)refresh);
+                        Volatile.Write(ref completion.state, refresh);
                         node.NodesAlreadyBrowsed = true;
                     }
                 }

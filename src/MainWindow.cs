@@ -20,8 +20,8 @@ internal sealed partial class MainWindow : Form
 {
     private KeyValuePair<WatchProject, WatchSession> m_openClient;
     private Dictionary<WatchProject, WatchSession> m_openClients;
-    private bool m_threadInProgress;
-    private bool m_threadAgainFlag;
+    private bool m_refreshScheduled;
+    private bool m_changedSinceTick;
     private readonly object m_gridView;
     private readonly MethodInfo m_scrollMethod;
     private readonly MethodInfo m_splitterMethod;
@@ -157,15 +157,15 @@ internal sealed partial class MainWindow : Form
     /// </summary>
     protected void AddNodeChangedHandler(EventHandler<ItemEventArgs> handler)
     {
-        EventHandler<ItemEventArgs> eventHandler = m_nodeChanged;
-        EventHandler<ItemEventArgs> eventHandler2;
+        EventHandler<ItemEventArgs> current = m_nodeChanged;
+        EventHandler<ItemEventArgs> expected;
         do
         {
-            eventHandler2 = eventHandler;
-            EventHandler<ItemEventArgs> value2 = (EventHandler<ItemEventArgs>)Delegate.Combine(eventHandler2, handler);
-            eventHandler = Interlocked.CompareExchange(ref m_nodeChanged, value2, eventHandler2);
+            expected = current;
+            EventHandler<ItemEventArgs> updated = (EventHandler<ItemEventArgs>)Delegate.Combine(expected, handler);
+            current = Interlocked.CompareExchange(ref m_nodeChanged, updated, expected);
         }
-        while (eventHandler != eventHandler2);
+        while (current != expected);
     }
 
     /// <summary>
@@ -173,15 +173,15 @@ internal sealed partial class MainWindow : Form
     /// </summary>
     protected void RemoveNodeChangedHandler(EventHandler<ItemEventArgs> handler)
     {
-        EventHandler<ItemEventArgs> eventHandler = m_nodeChanged;
-        EventHandler<ItemEventArgs> eventHandler2;
+        EventHandler<ItemEventArgs> current = m_nodeChanged;
+        EventHandler<ItemEventArgs> expected;
         do
         {
-            eventHandler2 = eventHandler;
-            EventHandler<ItemEventArgs> value2 = (EventHandler<ItemEventArgs>)Delegate.Remove(eventHandler2, handler);
-            eventHandler = Interlocked.CompareExchange(ref m_nodeChanged, value2, eventHandler2);
+            expected = current;
+            EventHandler<ItemEventArgs> updated = (EventHandler<ItemEventArgs>)Delegate.Remove(expected, handler);
+            current = Interlocked.CompareExchange(ref m_nodeChanged, updated, expected);
         }
-        while (eventHandler != eventHandler2);
+        while (current != expected);
     }
 
     /// <summary>
@@ -398,23 +398,23 @@ internal sealed partial class MainWindow : Form
             {
                 return;
             }
-            string text = saveFileDialog.FileName;
-            statusLabel.Text = Strings.Get(796053714) + text + Strings.Get(796053729);
+            string fileName = saveFileDialog.FileName;
+            statusLabel.Text = Strings.Get(796053714) + fileName + Strings.Get(796053729);
             // Forces a repaint so the status text appears before the slow export blocks the UI
             // thread.
             statusLabel.Owner.Refresh();
             try
             {
                 TypeSystemExport export = CreateExport(client, true);
-                if (text.EndsWith(Strings.Get(796056407), StringComparison.OrdinalIgnoreCase))
+                if (fileName.EndsWith(Strings.Get(796056407), StringComparison.OrdinalIgnoreCase))
                 {
                     export.SaveAsOpcNodeSet(saveFileDialog.FileName);
-                    statusLabel.Text = Strings.Get(796053748) + text + Strings.Get(796053780);
+                    statusLabel.Text = Strings.Get(796053748) + fileName + Strings.Get(796053780);
                 }
-                else if (text.EndsWith(Strings.Get(796053805), StringComparison.OrdinalIgnoreCase))
+                else if (fileName.EndsWith(Strings.Get(796053805), StringComparison.OrdinalIgnoreCase))
                 {
                     export.SaveAsSpreadsheet(saveFileDialog.FileName);
-                    statusLabel.Text = Strings.Get(796053795) + text + Strings.Get(796053780);
+                    statusLabel.Text = Strings.Get(796053795) + fileName + Strings.Get(796053780);
                 }
             }
             catch
@@ -432,8 +432,7 @@ internal sealed partial class MainWindow : Form
 
     private void OnNewProjectClick(object sender, EventArgs e)
     {
-        WatchProject project = new WatchProject();
-        AddProject(project);
+        AddProject(new WatchProject());
     }
 
     /// <summary>
@@ -461,8 +460,7 @@ internal sealed partial class MainWindow : Form
             m_openClient.Value.SetActive(liveButton.Checked);
         }
         // SelectedNode is not checked for null here.
-        object tag = nodeTree.SelectedNode.Tag;
-        liveWorker.node = tag as FileNodeViewModel;
+        liveWorker.node = nodeTree.SelectedNode.Tag as FileNodeViewModel;
         if (liveWorker.node != null)
         {
             mainTabs.Enabled = false;
@@ -565,8 +563,7 @@ internal sealed partial class MainWindow : Form
     /// </summary>
     private void OnCopyCodeClick(object sender, EventArgs e)
     {
-        object tag = nodeMenu.Tag;
-        if (tag is ValueTuple<WatchProject, FileNodeViewModel> target)
+        if (nodeMenu.Tag is ValueTuple<WatchProject, FileNodeViewModel> target)
         {
             OpcNodeInfo node = target.Item2.Node;
             try
@@ -727,9 +724,9 @@ internal sealed partial class MainWindow : Form
     /// These session callbacks may come from other threads; each one posts its UI work through
     /// BeginInvoke and never touches controls directly.
     /// </summary>
-    private void OnSessionConnected(object sender, EventArgs e)
+    private void OnSessionConnecting(object sender, EventArgs e)
     {
-        BeginInvoke(new Action(ApplyConnected));
+        BeginInvoke(new Action(ApplyConnecting));
     }
 
     /// <summary>
@@ -738,7 +735,7 @@ internal sealed partial class MainWindow : Form
     /// </summary>
     private void OnSessionReady(object sender, EventArgs e, KeyValuePair<WatchProject, WatchSession> session)
     {
-        SessionStatusState state = new SessionStatusState();
+        SessionConnectedState state = new SessionConnectedState();
         state.owner = this;
         state.session = session;
         BeginInvoke(new Action(state.Apply));
@@ -746,7 +743,7 @@ internal sealed partial class MainWindow : Form
 
     private void OnSessionDisconnecting(object sender, EventArgs e)
     {
-        BeginInvoke(new Action(ApplyDisconnected));
+        BeginInvoke(new Action(ApplyDisconnecting));
     }
 
     private void OnSessionClosed(object sender, EventArgs e, KeyValuePair<WatchProject, WatchSession> session)
@@ -768,18 +765,18 @@ internal sealed partial class MainWindow : Form
     /// <summary>
     /// Called from session threads, so the flag pair is guarded by m_lock. Only the first change in
     /// a burst schedules the refresh timer through BeginInvoke; later changes only set
-    /// m_threadAgainFlag, so many item updates collapse into one grid repaint per timer tick.
+    /// m_changedSinceTick, so many item updates collapse into one grid repaint per timer tick.
     /// </summary>
     private void OnItemsChanged(object sender, ItemsEventArgs e)
     {
         lock (m_lock)
         {
-            if (m_threadInProgress)
+            if (m_refreshScheduled)
             {
-                m_threadAgainFlag = true;
+                m_changedSinceTick = true;
                 return;
             }
-            m_threadInProgress = true;
+            m_refreshScheduled = true;
             BeginInvoke(new Action(StartRefreshTimer));
         }
     }
@@ -797,12 +794,12 @@ internal sealed partial class MainWindow : Form
         valuesGrid.Refresh();
         lock (m_lock)
         {
-            if (m_threadAgainFlag)
+            if (m_changedSinceTick)
             {
-                m_threadAgainFlag = false;
+                m_changedSinceTick = false;
                 return;
             }
-            m_threadInProgress = false;
+            m_refreshScheduled = false;
             refreshTimer.Enabled = false;
         }
     }
@@ -846,16 +843,16 @@ internal sealed partial class MainWindow : Form
     {
         try
         {
-            List<WatchProject> list = new List<WatchProject>();
+            List<WatchProject> projects;
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<WatchProject>), new Type[]
             {
                 typeof(WatchProject)
             });
             using (XmlReader reader = XDocument.Load(fileName).CreateReader())
             {
-                list = (List<WatchProject>)xmlSerializer.Deserialize(reader);
+                projects = (List<WatchProject>)xmlSerializer.Deserialize(reader);
             }
-            foreach (WatchProject item in list)
+            foreach (WatchProject item in projects)
             {
                 AddProject(item);
             }
@@ -962,18 +959,18 @@ internal sealed partial class MainWindow : Form
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
                 XDocument xDocument = new XDocument();
-                List<WatchProject> list = new List<WatchProject>();
+                List<WatchProject> projects = new List<WatchProject>();
                 foreach (KeyValuePair<WatchProject, WatchSession> item in m_openClients)
                 {
-                    list.Add(item.Key);
+                    projects.Add(item.Key);
                 }
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<WatchProject>), new Type[]
                 {
                     typeof(WatchProject)
                 });
-                using (XmlWriter w = xDocument.CreateWriter())
+                using (XmlWriter writer = xDocument.CreateWriter())
                 {
-                    xmlSerializer.Serialize(w, list);
+                    xmlSerializer.Serialize(writer, projects);
                 }
                 xDocument.Save(saveFileDialog.FileName);
             }
@@ -1059,8 +1056,7 @@ internal sealed partial class MainWindow : Form
         ExpandWorker expand = new ExpandWorker();
         expand.owner = this;
         expand.eventArgs = e;
-        object tag = expand.eventArgs.Node.Tag;
-        expand.node = tag as FileNodeViewModel;
+        expand.node = expand.eventArgs.Node.Tag as FileNodeViewModel;
         if (expand.node != null)
         {
             // When the children are already in the model, the tree node is filled right here on
@@ -1141,8 +1137,7 @@ internal sealed partial class MainWindow : Form
         {
             UpdateConnectionState();
         }
-        object tag = state.eventArgs.Node.Tag;
-        state.node = tag as FileNodeViewModel;
+        state.node = state.eventArgs.Node.Tag as FileNodeViewModel;
         if (state.node != null)
         {
             valuesSeparator1.Visible = true;
@@ -1202,11 +1197,11 @@ internal sealed partial class MainWindow : Form
                 historyView.Visible = false;
                 historyView.Dock = DockStyle.None;
                 BeginLoading();
-                FileNodeViewModel browseNode = new FileNodeViewModel();
-                browseNode.Children.AddRange(m_openClient.Value.GetRootItems());
-                if (browseNode.Children.Count != 0)
+                FileNodeViewModel rootHolder = new FileNodeViewModel();
+                rootHolder.Children.AddRange(m_openClient.Value.GetRootItems());
+                if (rootHolder.Children.Count != 0)
                 {
-                    ShowNode(m_openClient.Value, browseNode);
+                    ShowNode(m_openClient.Value, rootHolder);
                 }
             }
             else
@@ -1250,16 +1245,16 @@ internal sealed partial class MainWindow : Form
             return;
         }
         nodeTree.SelectedNode = e.Node;
-        FileNodeViewModel clientNode = e.Node.Tag as FileNodeViewModel;
-        if (clientNode != null)
+        FileNodeViewModel item = e.Node.Tag as FileNodeViewModel;
+        if (item != null)
         {
-            TreeNode treeNode = e.Node;
+            TreeNode rootNode = e.Node;
             // Goes up to the root tree node, whose tag is the project.
-            while (treeNode.Parent != null)
+            while (rootNode.Parent != null)
             {
-                treeNode = treeNode.Parent;
+                rootNode = rootNode.Parent;
             }
-            OpcNodeInfo info = clientNode.Node;
+            OpcNodeInfo info = item.Node;
             copyIdMenuItem.Enabled = true;
             copyValueMenuItem.Enabled = info is OpcVariableNodeInfo;
             bool canCopyCode;
@@ -1280,7 +1275,7 @@ internal sealed partial class MainWindow : Form
             copyCodeMenuItem.Enabled = canCopyCode;
             // Export is only offered on project nodes and only while the client is connected.
             exportMenuItem.Enabled = false;
-            nodeMenu.Tag = new ValueTuple<WatchProject, FileNodeViewModel>(treeNode.Tag as WatchProject, clientNode);
+            nodeMenu.Tag = new ValueTuple<WatchProject, FileNodeViewModel>(rootNode.Tag as WatchProject, item);
         }
         else
         {
@@ -1383,12 +1378,12 @@ internal sealed partial class MainWindow : Form
         // events still refer to the right project after the user selects another.
         handlers.session = m_openClient = new KeyValuePair<WatchProject, WatchSession>(project, session);
         m_openClients[project] = session;
-        session.AddErrorHandler(new EventHandler(OnSessionConnected));
+        session.SubscribeConnecting(new EventHandler(OnSessionConnecting));
         session.SubscribeConnected(new EventHandler(handlers.HandleSessionConnected));
         session.SubscribeDisconnecting(new EventHandler(OnSessionDisconnecting));
         session.SubscribeDisconnected(new EventHandler(handlers.HandleSessionDisconnected));
         session.AddErrorHandler(new EventHandler<System.IO.ErrorEventArgs>(OnSessionError));
-        session.AddErrorHandler(new EventHandler<ItemsEventArgs>(OnItemsChanged));
+        session.AddWatchChangedHandler(new EventHandler<ItemsEventArgs>(OnItemsChanged));
         session.GetClient().CertificateValidationFailed += new OpcCertificateValidationFailedEventHandler(OnCertificateValidationFailed);
         // Handlers are attached before the connect starts so no early event is lost.
         session.StartConnect();
@@ -1458,7 +1453,7 @@ internal sealed partial class MainWindow : Form
     {
         foreach (TreeNode treeNode in nodeTree.Nodes)
         {
-            if (treeNode.Tag == (object)nodeData.Key)
+            if (treeNode.Tag == nodeData.Key)
             {
                 return treeNode;
             }
@@ -1502,13 +1497,12 @@ internal sealed partial class MainWindow : Form
                 items.Add((FileNodeViewModel)selectedNode.Tag);
             }
         }
-        CopyNodeIds((IEnumerable<FileNodeViewModel>)items);
+        CopyNodeIds(items);
     }
 
     private void OnCopyIdMenuClick(object sender, EventArgs e)
     {
-        object tag = nodeMenu.Tag;
-        if (tag is ValueTuple<WatchProject, FileNodeViewModel> target)
+        if (nodeMenu.Tag is ValueTuple<WatchProject, FileNodeViewModel> target)
         {
             CopyNodeIds(new FileNodeViewModel[] { target.Item2 });
         }
@@ -1516,8 +1510,7 @@ internal sealed partial class MainWindow : Form
 
     private void OnCopyValueMenuClick(object sender, EventArgs e)
     {
-        object tag = nodeMenu.Tag;
-        if (tag is ValueTuple<WatchProject, FileNodeViewModel> target)
+        if (nodeMenu.Tag is ValueTuple<WatchProject, FileNodeViewModel> target)
         {
             CopyValues(new FileNodeViewModel[] { target.Item2 });
         }
@@ -1536,28 +1529,28 @@ internal sealed partial class MainWindow : Form
     }
 
     /// <summary>
-    /// Builds the text of the certificate prompt. Results marked by flag also list the subject,
-    /// issuer and thumbprint. The URI, host name and time results list the values that failed the
-    /// check instead. The closing question is always added.
+    /// Builds the text of the certificate prompt. Results marked by showCertificateDetails also list
+    /// the subject, issuer and thumbprint. The URI, host name and time results list the values that
+    /// failed the check instead. The closing question is always added.
     /// </summary>
     private string GetCertificateMessage(X509Certificate2 certificate, OpcCertificateValidationResult result)
     {
         StringBuilder stringBuilder = new StringBuilder();
-        bool flag = false;
+        bool showCertificateDetails = false;
         if (result == OpcCertificateValidationResult.Invalid)
         {
             stringBuilder.AppendLine(Icons.CertificateInvalid());
-            flag = true;
+            showCertificateDetails = true;
         }
         else if (result == OpcCertificateValidationResult.Untrusted)
         {
             stringBuilder.AppendLine(Icons.CertificateUntrusted());
-            flag = true;
+            showCertificateDetails = true;
         }
         else if (result == OpcCertificateValidationResult.ChainIncomplete)
         {
             stringBuilder.AppendLine(Icons.CertificateChainIncomplete());
-            flag = true;
+            showCertificateDetails = true;
         }
         else if (result == OpcCertificateValidationResult.UriInvalid)
         {
@@ -1569,13 +1562,13 @@ internal sealed partial class MainWindow : Form
         {
             stringBuilder.AppendLine(Icons.CertificateHostNameInvalid());
             IList<string> domainsFromCertficate = Opc.Ua.Utils.GetDomainsFromCertficate(certificate);
-            stringBuilder.AppendLine(Strings.Get(796060826) + string.Join(Strings.Get(796051867), (IEnumerable<string>)domainsFromCertficate) + Strings.Get(796054022));
+            stringBuilder.AppendLine(Strings.Get(796060826) + string.Join(Strings.Get(796051867), domainsFromCertficate) + Strings.Get(796054022));
             stringBuilder.AppendLine();
         }
         else if (result == OpcCertificateValidationResult.UseNotAllowed)
         {
             stringBuilder.AppendLine(Icons.CertificateUseNotAllowed());
-            flag = true;
+            showCertificateDetails = true;
         }
         else if (result == OpcCertificateValidationResult.RevocationUnknown)
         {
@@ -1595,7 +1588,7 @@ internal sealed partial class MainWindow : Form
         else if (result == OpcCertificateValidationResult.IssuerUseNotAllowed)
         {
             stringBuilder.AppendLine(Icons.CertificateIssuerUseNotAllowed());
-            flag = true;
+            showCertificateDetails = true;
         }
         else if (result == OpcCertificateValidationResult.IssuerRevocationUnknown)
         {
@@ -1612,7 +1605,7 @@ internal sealed partial class MainWindow : Form
             stringBuilder.AppendLine(string.Format(Strings.Get(796060848), certificate.NotAfter));
             stringBuilder.AppendLine();
         }
-        if (flag)
+        if (showCertificateDetails)
         {
             stringBuilder.AppendLine();
             stringBuilder.AppendLine(Strings.Get(796060888));
@@ -1642,8 +1635,7 @@ internal sealed partial class MainWindow : Form
         // The client that raised the event, since the user may have selected another project since
         // Connect.
         prompt.client = (OpcClient)sender;
-        OpcCertificateStores certificateStores = prompt.client.CertificateStores;
-        prompt.trustedStore = certificateStores.TrustedPeerStore;
+        prompt.trustedStore = prompt.client.CertificateStores.TrustedPeerStore;
         prompt.isTrusted = prompt.trustedStore.Contains(prompt.validationArgs.Certificate);
         if (prompt.isTrusted)
         {
@@ -1673,7 +1665,7 @@ internal sealed partial class MainWindow : Form
         // children are sorted with NodeComparer.
         if (refresher.target.Category != WatchNodeCategory.Method)
         {
-            refresher.target.Children.Sort((IComparer<FileNodeViewModel>)new NodeComparer());
+            refresher.target.Children.Sort(new NodeComparer());
         }
         nextAction = new Action(refresher.RefreshChildren);
     }
@@ -1766,12 +1758,12 @@ internal sealed partial class MainWindow : Form
     /// </summary>
     private bool SelectProject(TreeNode treeNode)
     {
-        TreeNode treeNode2 = treeNode;
-        while (treeNode2.Parent != null)
+        TreeNode root = treeNode;
+        while (root.Parent != null)
         {
-            treeNode2 = treeNode2.Parent;
+            root = root.Parent;
         }
-        WatchProject project = treeNode2.Tag as WatchProject;
+        WatchProject project = root.Tag as WatchProject;
         if (project == null)
         {
             return false;
@@ -1786,12 +1778,12 @@ internal sealed partial class MainWindow : Form
     /// </summary>
     private WatchSession GetSession(TreeNode treeNode)
     {
-        TreeNode treeNode2 = treeNode;
-        while (treeNode2.Parent != null)
+        TreeNode root = treeNode;
+        while (root.Parent != null)
         {
-            treeNode2 = treeNode2.Parent;
+            root = root.Parent;
         }
-        WatchProject project = treeNode2.Tag as WatchProject;
+        WatchProject project = root.Tag as WatchProject;
         if (project == null)
         {
             return null;
@@ -1804,22 +1796,22 @@ internal sealed partial class MainWindow : Form
     /// it; true when one was found. Only already loaded tree nodes are found; a node whose children
     /// were never added cannot be reached.
     /// </summary>
-    private bool SelectTreeNode(TreeNodeCollection dataTable, FileNodeViewModel clientNode)
+    private bool SelectTreeNode(TreeNodeCollection nodes, FileNodeViewModel target)
     {
-        if (clientNode.Node == null)
+        if (target.Node == null)
         {
             return false;
         }
-        foreach (TreeNode treeNode in dataTable)
+        foreach (TreeNode treeNode in nodes)
         {
             FileNodeViewModel watchNode = treeNode.Tag as FileNodeViewModel;
-            if (watchNode != null && object.Equals(watchNode.Node.NodeId.Value, clientNode.Node.NodeId.Value))
+            if (watchNode != null && object.Equals(watchNode.Node.NodeId.Value, target.Node.NodeId.Value))
             {
                 nodeTree.SelectedNode = treeNode;
                 return true;
             }
             // A match below ends the whole search, not only this level.
-            if (SelectTreeNode(treeNode.Nodes, clientNode))
+            if (SelectTreeNode(treeNode.Nodes, target))
             {
                 return true;
             }
@@ -1859,10 +1851,10 @@ internal sealed partial class MainWindow : Form
         pathLabel.Text = Strings.Get(796060953);
         fileViewer.Visible = false;
         fileViewer.Dock = DockStyle.None;
-        fileViewer.SetNode((FileNodeViewModel)null);
+        fileViewer.SetNode(null);
         historyView.Visible = false;
         historyView.Dock = DockStyle.None;
-        historyView.SetQuery((FileNodeViewModel)null);
+        historyView.SetQuery(null);
         valuesSplit.Panel2Collapsed = true;
     }
 
@@ -2587,12 +2579,12 @@ internal sealed partial class MainWindow : Form
         bindingSource.DataSource = typeof(FileNodeViewModel);
         historyView.Location = new Point(168, 14);
         historyView.Name = Strings.Get(796058271);
-        historyView.SetQuery((FileNodeViewModel)null);
+        historyView.SetQuery(null);
         historyView.Size = new Size(630, 250);
         historyView.TabIndex = 1;
         fileViewer.Location = new Point(3, 14);
         fileViewer.Name = Strings.Get(796058285);
-        fileViewer.SetNode((FileNodeViewModel)null);
+        fileViewer.SetNode(null);
         fileViewer.Size = new Size(150, 150);
         fileViewer.TabIndex = 0;
         valuesToolStrip.GripStyle = ToolStripGripStyle.Hidden;
@@ -2773,7 +2765,7 @@ internal sealed partial class MainWindow : Form
         PerformLayout();
     }
 
-    private void ApplyConnected()
+    private void ApplyConnecting()
     {
         ShowConnectedState();
         statusLabel.Text = Strings.Get(796054582);
@@ -2782,7 +2774,7 @@ internal sealed partial class MainWindow : Form
     /// <summary>
     /// The grid is cleared before the state change, so no values of the old session stay visible.
     /// </summary>
-    private void ApplyDisconnected()
+    private void ApplyDisconnecting()
     {
         bindingSource.DataSource = null;
         ShowDisconnectedState();
@@ -2823,8 +2815,7 @@ internal sealed partial class MainWindow : Form
                 CompletionWorker completionWorker = new CompletionWorker();
                 completionWorker.browseWorker = this;
                 completionWorker.completion = null;
-                object syncRoot = session.GetSyncRoot();
-                lock (syncRoot)
+                lock (session.GetSyncRoot())
                 {
                     if (!selectState.node.NodesAlreadyBrowsed)
                     {
@@ -2832,7 +2823,7 @@ internal sealed partial class MainWindow : Form
                         selectState.owner.LoadChildren(session, selectState.eventArgs.Node, selectState.node, out refresh);
                         // Stored with a volatile write because CompletionWorker reads it on the UI
                         // thread.
-                        Volatile.Write(ref completionWorker.completion, (object)refresh);
+                        Volatile.Write(ref completionWorker.completion, refresh);
                         // Marked only after LoadChildren returns; if it throws, the flag stays
                         // false and the next selection tries again.
                         selectState.node.NodesAlreadyBrowsed = true;
@@ -2863,7 +2854,7 @@ internal sealed partial class MainWindow : Form
                     {
                         // One batched read for the node and all its unread children instead of one
                         // request each.
-                        session.ReadAttributes((IEnumerable<FileNodeViewModel>)pending);
+                        session.ReadAttributes(pending);
                         foreach (FileNodeViewModel item in pending)
                         {
                             item.NodeAttributesAlreadyRead = true;
@@ -3072,22 +3063,22 @@ internal sealed partial class MainWindow : Form
             {
                 owner.FillTreeNode(detachedNode, session.Value.GetRootItems());
             }
-            TreeNode treeNode = owner.FindProjectNode(session);
-            if (treeNode != null)
+            TreeNode projectNode = owner.FindProjectNode(session);
+            if (projectNode != null)
             {
-                treeNode.Nodes.Clear();
+                projectNode.Nodes.Clear();
                 foreach (TreeNode node in detachedNode.Nodes)
                 {
-                    treeNode.Nodes.Add(node);
+                    projectNode.Nodes.Add(node);
                 }
-                treeNode.Expand();
+                projectNode.Expand();
             }
             owner.nodeTree.Focus();
             // A throwaway parent holds the root items, so ShowNode lists them in the grid as one
             // node's children.
-            FileNodeViewModel children = new FileNodeViewModel();
-            children.Children.AddRange(session.Value.GetRootItems());
-            owner.ShowNode(session.Value, children);
+            FileNodeViewModel rootHolder = new FileNodeViewModel();
+            rootHolder.Children.AddRange(session.Value.GetRootItems());
+            owner.ShowNode(session.Value, rootHolder);
         }
     }
 
@@ -3137,7 +3128,7 @@ internal sealed partial class MainWindow : Form
         public Action completion;
     }
 
-    private sealed partial class SessionStatusState
+    private sealed partial class SessionConnectedState
     {
         public MainWindow owner;
         public KeyValuePair<WatchProject, WatchSession> session;

@@ -14,7 +14,7 @@ internal sealed class WatchSession
     /// <summary>
     /// The flag is volatile because GetActive reads it without taking the lock.
     /// </summary>
-    private volatile Boolean _isConnected;
+    private volatile Boolean _isLive;
     private readonly OpcClient _opcClient;
     private List<FileNodeViewModel> _watchNodes;
     private readonly WatchProject _opcProject;
@@ -39,24 +39,24 @@ internal sealed class WatchSession
     /// <summary>
     /// This overload adds the handler to WatchChanged.
     /// </summary>
-    public void AddErrorHandler(EventHandler<ItemsEventArgs> eventHandler)
+    public void AddWatchChangedHandler(EventHandler<ItemsEventArgs> eventHandler)
     {
         WatchChanged += eventHandler;
     }
 
-    public void RemoveErrorHandler(EventHandler<ItemsEventArgs> eventHandler)
+    public void RemoveWatchChangedHandler(EventHandler<ItemsEventArgs> eventHandler)
     {
         WatchChanged -= eventHandler;
     }
 
     /// <summary>Đăng ký sự kiện khi đang kết nối.</summary>
-    public void AddErrorHandler(EventHandler eventHandler)
+    public void SubscribeConnecting(EventHandler eventHandler)
     {
         // The handler is added to the client's Connecting event.
         _opcClient.Connecting += eventHandler;
     }
 
-    public void RemoveErrorHandler(EventHandler eventHandler)
+    public void UnsubscribeConnecting(EventHandler eventHandler)
     {
         _opcClient.Connecting -= eventHandler;
     }
@@ -94,12 +94,12 @@ internal sealed class WatchSession
     /// <summary>Lấy giá trị thể hiện đã kết nối hay chưa.</summary>
     public Boolean GetActive()
     {
-        return _isConnected;
+        return _isLive;
     }
 
     public void SetActive(Boolean value)
     {
-        _isConnected = value;
+        _isLive = value;
     }
 
     public OpcClient GetClient()
@@ -124,7 +124,7 @@ internal sealed class WatchSession
         _opcDataTypesCache = new Dictionary<OpcNodeId, Tuple<OpcDataType, String>>();
 
         // Là mỗi giá trị mặc định
-        _isConnected = false;
+        _isLive = false;
     }
 
     public Object GetSyncRoot()
@@ -212,8 +212,7 @@ internal sealed class WatchSession
         {
             if (node.Node.Category != OpcNodeCategory.Method)
             {
-                List<FileNodeViewModel> watchNodes = OpcBrowseWatchNodes(node);
-                foreach (FileNodeViewModel watchNode in watchNodes)
+                foreach (FileNodeViewModel watchNode in OpcBrowseWatchNodes(node))
                 {
                     watchNode.PropertyChanged += new PropertyChangedEventHandler(HandleWatchNodePropertyChange);
                     node.Children.Add(watchNode);
@@ -222,8 +221,7 @@ internal sealed class WatchSession
             else
             {
                 OpcMethodNodeInfo nodeInfo = (OpcMethodNodeInfo)node.Node;
-                OpcArgumentInfo[] args = nodeInfo.GetInputArguments();
-                foreach (OpcArgumentInfo argInfo in args)
+                foreach (OpcArgumentInfo argInfo in nodeInfo.GetInputArguments())
                 {
                     // Method arguments are given read and write access so that the user can edit
                     // them before the call.
@@ -340,7 +338,7 @@ internal sealed class WatchSession
     {
         try
         {
-            List<Tuple<OpcWriteNode, Int32>> opcNodes = new List<Tuple<OpcWriteNode, Int32>>();
+            List<Tuple<OpcWriteNode, Int32>> writeNodes = new List<Tuple<OpcWriteNode, Int32>>();
             OpcNodeId arrayNodeId = null;
             Int32 arrayNodeIndex = 0;
             Array arrayValue = null;
@@ -354,7 +352,7 @@ internal sealed class WatchSession
                     // Nhánh chính - Ghi luôn
                     if (watchNode.ParentArrayIndex == null)
                     {
-                        opcNodes.Add(Tuple.Create(new OpcWriteNode(watchNode.Node.NodeId, watchNode.RawValue), i));
+                        writeNodes.Add(Tuple.Create(new OpcWriteNode(watchNode.Node.NodeId, watchNode.RawValue), i));
                     }
                     else
                     {
@@ -401,18 +399,18 @@ internal sealed class WatchSession
             if (arrayNodeId != null && arrayValue != null)
             {
                 // The whole array goes in after all plain nodes, as one write.
-                opcNodes.Add(Tuple.Create(new OpcWriteNode(arrayNodeId, (Object)arrayValue), arrayNodeIndex));
+                writeNodes.Add(Tuple.Create(new OpcWriteNode(arrayNodeId, arrayValue), arrayNodeIndex));
             }
 
-            if (opcNodes.Count > 0)
+            if (writeNodes.Count > 0)
             {
                 // Results come back in the same order as the write requests, so results[i] pairs
-                // with opcNodes[i]. Item2 maps each result back to its position in watchNodes.
-                OpcStatusCollection results = _opcClient.WriteNodes(opcNodes.Select(a => a.Item1));
+                // with writeNodes[i]. Item2 maps each result back to its position in watchNodes.
+                OpcStatusCollection results = _opcClient.WriteNodes(writeNodes.Select(a => a.Item1));
                 for (Int32 i = 0; i < results.Count; i++)
                 {
-                    watchNodes[opcNodes[i].Item2].StatusCode = results[i].Code;
-                    watchNodes[opcNodes[i].Item2].StatusDescription = FileNodeViewModel.GetStatusDescription(results[i]);
+                    watchNodes[writeNodes[i].Item2].StatusCode = results[i].Code;
+                    watchNodes[writeNodes[i].Item2].StatusDescription = FileNodeViewModel.GetStatusDescription(results[i]);
                 }
             }
         }
@@ -443,7 +441,7 @@ internal sealed class WatchSession
                             // monitored as a whole.
                             if (!watchNode.Children.Any(a => a.IsVirtualArrayNode))
                             {
-                                Int32 i = 0;
+                                Int32 pendingItems = 0;
                                 foreach (FileNodeViewModel childNode in watchNode.Children)
                                 {
                                     try
@@ -463,9 +461,9 @@ internal sealed class WatchSession
                                             // a large branch is not sent to the server in one
                                             // request. For example, 1200 children give two applies
                                             // here and a final one for the last 199.
-                                            if (++i == 500)
+                                            if (++pendingItems == 500)
                                             {
-                                                i = 0;
+                                                pendingItems = 0;
                                                 try
                                                 {
                                                     _opcSubscription.ApplyChanges();
@@ -529,16 +527,16 @@ internal sealed class WatchSession
     /// <summary>Quét và trả tất cả các nút của máy chủ OPC.</summary>
     private List<FileNodeViewModel> OpcBrowseWatchNodes(FileNodeViewModel parentWatchNode)
     {
-        OpcNodeInfo opcNode = parentWatchNode?.Node ?? _opcClient.BrowseNode(OpcObjectTypes.RootFolder);
+        OpcNodeInfo parentNode = parentWatchNode?.Node ?? _opcClient.BrowseNode(OpcObjectTypes.RootFolder);
         // Several references can lead to the same node, so children are grouped by NodeId and only
         // the last one is kept; every node then appears once per level.
-        IEnumerable<OpcNodeInfo> opcNodes = opcNode.Children().GroupBy(a => a.NodeId).Select(a => a.Last());
+        IEnumerable<OpcNodeInfo> children = parentNode.Children().GroupBy(a => a.NodeId).Select(a => a.Last());
 
         // Nhóm
         List<FileNodeViewModel> watchNodes = new List<FileNodeViewModel>();
-        foreach (OpcNodeInfo opc in opcNodes)
+        foreach (OpcNodeInfo child in children)
         {
-            FileNodeViewModel watchNode = new FileNodeViewModel(_opcProject, parentWatchNode, opc);
+            FileNodeViewModel watchNode = new FileNodeViewModel(_opcProject, parentWatchNode, child);
             watchNodes.Add(watchNode);
         }
         return watchNodes;
@@ -553,7 +551,7 @@ internal sealed class WatchSession
         {
             lock (_lock)
             {
-                if (_isConnected)
+                if (_isLive)
                 {
                     try
                     {
@@ -574,7 +572,7 @@ internal sealed class WatchSession
         {
             try
             {
-                if (_isConnected)
+                if (_isLive)
                 {
                     OpcMonitoredItem monitoredItem = (OpcMonitoredItem)sender;
                     Boolean changed = false;
@@ -674,10 +672,10 @@ internal sealed class WatchSession
                 returnNodes.Add(watchNode);
             }
 
-            List<FileNodeViewModel> temp = GetNodeByChildNodeId(watchNode, childNodeId);
-            if (temp != null && temp.Count() > 0)
+            List<FileNodeViewModel> descendantMatches = GetNodeByChildNodeId(watchNode, childNodeId);
+            if (descendantMatches != null && descendantMatches.Count() > 0)
             {
-                returnNodes.AddRange(temp);
+                returnNodes.AddRange(descendantMatches);
             }
         }
 
