@@ -7,19 +7,19 @@ static class AboutDialogs
 
     #region Library members
 
-    public static void ShowAbout( ProductInfo library )
+    public static void ShowAbout( ProductInfo info )
     {
-        Guard.RequireNotNull( library, nameof( library ), false );
+        Guard.RequireNotNull( info, nameof( info ), false );
         AboutView view = new AboutView();
-        view.SetInfo( library );
+        view.SetInfo( info );
         view.ShowView();
     }
 
-    public static void ShowAbout( ProductInfo library, IWin32Window owner )
+    public static void ShowAbout( ProductInfo info, IWin32Window owner )
     {
-        Guard.RequireNotNull( library, nameof( library ), false );
+        Guard.RequireNotNull( info, nameof( info ), false );
         AboutView view = new AboutView();
-        view.SetInfo( library );
+        view.SetInfo( info );
         view.ShowView( owner );
     }
 
@@ -27,14 +27,14 @@ static class AboutDialogs
     /// Each null argument keeps the default the view already holds, except description, which
     /// becomes empty.
     /// </summary>
-    public static void ShowAbout( LicenseManager settings, string productName, object context, AboutOptions? options, Version version, string description )
+    public static void ShowAbout( LicenseManager settings, string productName, object productIcon, AboutOptions? options, Version version, string description )
     {
         AboutView view = new AboutView();
         ProductInfo info = view.GetInfo();
         info.SetSettings( settings ?? info.GetSettings() );
         // A name the lookup cannot resolve to null falls back to the view's current product name.
         info.SetProductName( FileLocator.ValueOrName( productName ) ?? info.GetProductName() );
-        info.SetContext( context ?? info.GetContext() );
+        info.SetContext( productIcon ?? info.GetContext() );
         info.SetDescription( FileLocator.ValueOrName( description ) ?? String.Empty );
         info.SetOptions( options ?? info.GetOptions() );
         info.SetFileVersion( version ?? info.GetFileVersion() );

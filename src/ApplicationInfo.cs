@@ -8,10 +8,10 @@ internal abstract class ApplicationInfo : ApplicationPathProvider
     {
         // Without an entry assembly, as can happen when hosted by unmanaged code, the calling
         // assembly is used. If neither is found, assemblyMetadata stays null.
-        System.Reflection.Assembly a = System.Reflection.Assembly.GetEntryAssembly();
-        if (a == null) a = System.Reflection.Assembly.GetCallingAssembly();
-        if (a != null)
-            this.assemblyMetadata = new AssemblyMetadata(a);
+        System.Reflection.Assembly assembly = System.Reflection.Assembly.GetEntryAssembly();
+        if (assembly == null) assembly = System.Reflection.Assembly.GetCallingAssembly();
+        if (assembly != null)
+            this.assemblyMetadata = new AssemblyMetadata(assembly);
     }
 
     public static ApplicationInfo GetCurrent()
@@ -22,44 +22,40 @@ internal abstract class ApplicationInfo : ApplicationPathProvider
     public static LicenseManager GetSettings()
     {
         // Returns null when the active provider is not an ApplicationInfo.
-        ApplicationInfo a = ApplicationPathProvider.GetCurrentProvider() as ApplicationInfo;
-        if (a == null) return null;
-        return a.Settings();
+        ApplicationInfo info = ApplicationPathProvider.GetCurrentProvider() as ApplicationInfo;
+        if (info == null) return null;
+        return info.Settings();
     }
 
     public override string ApplicationPath()
     {
         // A path resolved from the base provider wins. Only when it is null is the assembly's
         // CodeBase URI turned into a full local file path.
-        string a = FileLocator.ResolvePath(base.ApplicationPath());
-        if (a == null)
+        string path = FileLocator.ResolvePath(base.ApplicationPath());
+        if (path == null)
             if (this.assemblyMetadata != null)
-                a = System.IO.Path.GetFullPath(new Uri(this.assemblyMetadata.GetAssembly().CodeBase).LocalPath);
-        return a;
+                path = System.IO.Path.GetFullPath(new Uri(this.assemblyMetadata.GetAssembly().CodeBase).LocalPath);
+        return path;
     }
 
     public override string ProductName()
     {
-        var info = this;
         // Metadata values that are null fall back to the base defaults.
-        return (info.assemblyMetadata?.GetProductName()) ?? base.ProductName();
+        return (this.assemblyMetadata?.GetProductName()) ?? base.ProductName();
     }
 
     public virtual LicenseManager Settings()
     {
-        var info = this;
-        return info.settings;
+        return this.settings;
     }
 
     public override string CompanyName()
     {
-        var info = this;
-        return info.assemblyMetadata.GetCompanyName() ?? base.CompanyName();
+        return this.assemblyMetadata.GetCompanyName() ?? base.CompanyName();
     }
 
     public override Version Version()
     {
-        var info = this;
-        return info.assemblyMetadata?.GetFileVersion() ?? base.Version();
+        return this.assemblyMetadata?.GetFileVersion() ?? base.Version();
     }
 }

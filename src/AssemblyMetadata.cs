@@ -33,32 +33,32 @@ internal sealed class AssemblyMetadata
 
     public DateTime? GetTimestamp()
     {
-        var result = this.getTimestamp;
+        var getter = this.getTimestamp;
 
-        if (result == null)
+        if (getter == null)
             return null;
 
-        return result();
+        return getter();
     }
 
     public string GetVersion()
     {
-        var result = this.getVersion;
+        var getter = this.getVersion;
 
-        if (result == null)
+        if (getter == null)
             return null;
 
-        return result();
+        return getter();
     }
 
     public int? GetBuildNumber()
     {
-        var result = this.getBuildNumber;
+        var getter = this.getBuildNumber;
 
-        if (result == null)
+        if (getter == null)
             return null;
 
-        return result();
+        return getter();
     }
 
     public FileInfo GetFile() => this.file;

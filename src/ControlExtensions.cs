@@ -13,8 +13,7 @@ internal static class ControlExtensions
 
     public static bool TestVisible(this Control control)
     {
-        bool result = VisibilityTester.Invoke(control);
-        return result;
+        return VisibilityTester.Invoke(control);
     }
 
     /// <summary>
@@ -52,10 +51,10 @@ internal static class ControlExtensions
         Guard.RequireNotNull(control, "control", false);
         // Message 0xB is WM_SETREDRAW, and a wParam of 1 turns drawing back on. Reading Handle
         // creates the window if it does not exist yet.
-        Message re = Message.Create(control.Handle, 0xb, (IntPtr)1, IntPtr.Zero);
+        Message message = Message.Create(control.Handle, 0xb, (IntPtr)1, IntPtr.Zero);
         // FromHandle returns null when no NativeWindow is attached to the handle, and this line
         // would then throw.
-        NativeWindow.FromHandle(control.Handle).DefWndProc(ref re);
+        NativeWindow.FromHandle(control.Handle).DefWndProc(ref message);
         // Changes made while drawing was off were never painted, so the control and all its
         // children are invalidated to repaint them now.
         control.Invalidate(true);
@@ -71,8 +70,8 @@ internal static class ControlExtensions
         Guard.RequireNotNull(control, "control", false);
         // A wParam of zero turns drawing off. Nothing is invalidated here, and the screen keeps
         // its last image until ResumeRedraw is called.
-        Message re = Message.Create(control.Handle, 0xb, IntPtr.Zero, IntPtr.Zero);
-        NativeWindow.FromHandle(control.Handle).DefWndProc(ref re);
+        Message message = Message.Create(control.Handle, 0xb, IntPtr.Zero, IntPtr.Zero);
+        NativeWindow.FromHandle(control.Handle).DefWndProc(ref message);
     }
 
     [System.Diagnostics.Conditional("DEBUG")]
@@ -140,10 +139,7 @@ internal static class ControlExtensions
 
     private static IEnumerable<object> EnumerateColumns(DataGridView grid)
     {
-        IEnumerable<object> result;
-        result = grid.Columns.Cast<object>();
-
-        return result;
+        return grid.Columns.Cast<object>();
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ internal sealed class FileTextStore : TextSourceBase
     string oldText = null;
     // Opening for writing creates the file and its directory if needed and locks it with
     // FileShare.None until Close.
-    Connect(true);
+    Open(true);
     try
     {
       try 
@@ -36,8 +36,7 @@ internal sealed class FileTextStore : TextSourceBase
         // A text that could not be read must not be replaced by the generator's output.
         throw;
       }
-      string text = generator.Invoke(oldText);
-      WriteToDiskInternal(text);
+      WriteToDiskInternal(generator.Invoke(oldText));
     }
     finally
     {
@@ -59,18 +58,18 @@ internal sealed class FileTextStore : TextSourceBase
     using (TextReader tr = new StreamReader(this.stream, Encoding.UTF8, true, 4096, true))
     {
       char[] buffer = new char[4096];
-      long readBytesEstimate = 0;
-      int readBytes;
-      while ((readBytes = tr.Read(buffer, 0, buffer.Length)) > 0)
+      long totalCharsRead = 0;
+      int charsRead;
+      while ((charsRead = tr.Read(buffer, 0, buffer.Length)) > 0)
       {
         // This counts chars, not bytes, so the cap is approximate; multi-byte UTF-8 text can
         // exceed the byte limit slightly before it trips.
-        readBytesEstimate += readBytes;
-        if (readBytesEstimate > UPPER_LIMIT_BYTES)
+        totalCharsRead += charsRead;
+        if (totalCharsRead > UPPER_LIMIT_BYTES)
         {
           throw new InvalidDataException(Strings.UnexpectedCredentials);
         }
-        sb.Append(buffer, 0, readBytes);
+        sb.Append(buffer, 0, charsRead);
       }
     }
     // An empty file is reported as null, the same as a missing file, so the generator cannot tell
@@ -95,7 +94,7 @@ internal sealed class FileTextStore : TextSourceBase
     this.stream.Write(bytes, 0, bytes.Length);
   }
 
-  void Connect(bool forWriting)
+  void Open(bool forWriting)
   {
     this.stream = null;
     string loc = this.location;
@@ -109,7 +108,7 @@ internal sealed class FileTextStore : TextSourceBase
       // Up to 25 retries about 20 ms apart, roughly half a second, while another process holds the
       // file; a missing file is not retried.
       int maxTries = 25;
-      int @try = 0;
+      int attempt = 0;
       do
       {
         try
@@ -124,13 +123,13 @@ internal sealed class FileTextStore : TextSourceBase
         }
         catch (IOException ex) when (!(ex is FileNotFoundException))
         {
-          if (@try >= maxTries)
+          if (attempt >= maxTries)
           {
             throw;
           }
           System.Threading.Thread.Sleep(20);
         }
-        @try++;
+        attempt++;
       } while (true);
     }
   }

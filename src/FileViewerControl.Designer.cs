@@ -78,7 +78,7 @@ internal sealed partial class FileViewerControl
         this.saveCommand.Name = "saveCommand";
         this.saveCommand.Size = new System.Drawing.Size(23, 22);
         this.saveCommand.Text = "Save";
-        this.saveCommand.Click += new System.EventHandler(this.commandList_ItemClicked);
+        this.saveCommand.Click += new System.EventHandler(this.command_Click);
         // 
         // toolStripSeparator1
         // 
@@ -106,7 +106,7 @@ internal sealed partial class FileViewerControl
         this.refreshCommand.Size = new System.Drawing.Size(63, 22);
         this.refreshCommand.Text = "Refresh";
         this.refreshCommand.ToolTipText = "Click to refresh file data";
-        this.refreshCommand.Click += new System.EventHandler(this.commandList_ItemClicked);
+        this.refreshCommand.Click += new System.EventHandler(this.command_Click);
         // 
         // contentTextBox
         // 

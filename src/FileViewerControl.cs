@@ -46,7 +46,7 @@ internal sealed partial class FileViewerControl : UserControl
         }
     }
 
-    private void commandList_ItemClicked(object sender, EventArgs e)
+    private void command_Click(object sender, EventArgs e)
     {
         if (sender == this.refreshCommand)
             this.RefreshFileData();
@@ -59,8 +59,6 @@ internal sealed partial class FileViewerControl : UserControl
         // The wait cursor is cleared in the finally block, so it is reset on success, on the early
         // return and on failure.
         this.Cursor = Cursors.WaitCursor;
-
-        Exception error = null;
 
         try
         {
@@ -75,12 +73,10 @@ internal sealed partial class FileViewerControl : UserControl
         }
         catch (Exception x)
         {
-            error = x;
-
-            // OnError paints in dark red from the stored data, and then the message below replaces
-            // that text.
-            this.OnError(error);
-            this.contentTextBox.Text = "Failed to read file data. " + error.Message;
+            // UpdateFileView paints in dark red from the stored data, and then the message below
+            // replaces that text.
+            this.UpdateFileView(x);
+            this.contentTextBox.Text = "Failed to read file data. " + x.Message;
         }
         finally
         {
@@ -94,16 +90,11 @@ internal sealed partial class FileViewerControl : UserControl
     /// </summary>
     private byte[] ReadFileData()
     {
-        var node = this.view.Node;
-        var client = this.view.Node.Context.Client;
-
-        return OpcFile.ReadAllBytes(client, node.NodeId);
+        return OpcFile.ReadAllBytes(this.view.Node.Context.Client, this.view.Node.NodeId);
     }
 
     private void SaveFileAs()
     {
-        byte[] data = null;
-
         using var dialog = new SaveFileDialog
         {
             AutoUpgradeEnabled = true,
@@ -121,9 +112,7 @@ internal sealed partial class FileViewerControl : UserControl
             try
             {
                 // This reads fresh data from the server rather than reusing the cached FileData.
-                data = this.ReadFileData();
-
-                File.WriteAllBytes(dialog.FileName, data);
+                File.WriteAllBytes(dialog.FileName, this.ReadFileData());
             }
             catch (Exception x)
             {
@@ -138,13 +127,13 @@ internal sealed partial class FileViewerControl : UserControl
         }
     }
 
-    private void UpdateFileView() => this.OnError(null);
+    private void UpdateFileView() => this.UpdateFileView(null);
 
     /// <summary>
     /// A null error restores the normal colour, and any other value switches to dark red. Both then
     /// redraw from the view model.
     /// </summary>
-    private void OnError(Exception error)
+    private void UpdateFileView(Exception error)
     {
         if (error != null)
         {

@@ -440,16 +440,16 @@ internal static class MessageDialogs
     }
 
     /// <summary>
-    /// Runs for every window message the hook reports while the box is open; only blocks whose
-    /// Flags equal 5 cause a move, and all others are ignored. Extra is used as the handle of the
-    /// window being moved.
+    /// Runs for every window message the hook reports while the box is open; only messages equal
+    /// to 5 cause a move, and all others are ignored. hwnd is the handle of the window being
+    /// moved.
     /// </summary>
     private static void CenterOnOwner(IWin32Window owner, IntPtr lParam)
     {
         // The structure is copied out of the pointer, so changes to the copy do not reach the
         // hook's data.
-        HandleBlock block = (HandleBlock)Marshal.PtrToStructure(lParam, typeof(HandleBlock));
-        if (block.Flags == 5u)
+        CWPRETSTRUCT block = (CWPRETSTRUCT)Marshal.PtrToStructure(lParam, typeof(CWPRETSTRUCT));
+        if (block.message == 5u)
         {
             // Starting from Empty keeps the values at zero if the native call fills nothing.
             Rectangle ownerRect = Rectangle.Empty;
@@ -466,7 +466,7 @@ internal static class MessageDialogs
             // Reused later as the move target, so its fields change meaning from edges to position
             // and size.
             Rectangle dialogRect = Rectangle.Empty;
-            WindowNative.GetWindowRectangle(block.Extra, ref dialogRect);
+            WindowNative.GetWindowRectangle(block.hwnd, ref dialogRect);
             // Turns the edge pair back into a real size. For example, a box from X 400 to right
             // edge 700 is 300 wide.
             int width = dialogRect.Width - dialogRect.X;
@@ -487,7 +487,7 @@ internal static class MessageDialogs
             dialogRect.Width = width;
             dialogRect.Height = height;
             // The last argument is false, so the box is moved without a forced repaint.
-            WindowNative.MoveWindowRect(block.Extra, dialogRect, false);
+            WindowNative.MoveWindowRect(block.hwnd, dialogRect, false);
         }
     }
 

@@ -17,8 +17,7 @@ internal sealed class ProductInfo
 	private Version fileVersion;
 	public object GetContext()
 	{
-		ProductInfo info = this;
-		return info.context;
+		return this.context;
 	}
 
 	public void SetContext(object value)
@@ -28,8 +27,7 @@ internal sealed class ProductInfo
 
 	public LicenseManager GetSettings()
 	{
-		ProductInfo info = this;
-		return info.settings;
+		return this.settings;
 	}
 
 	public void SetSettings(LicenseManager value)
@@ -39,8 +37,7 @@ internal sealed class ProductInfo
 
 	public string GetProductName()
 	{
-		ProductInfo info = this;
-		return info.productName;
+		return this.productName;
 	}
 
 	public void SetProductName(string value)
@@ -50,8 +47,7 @@ internal sealed class ProductInfo
 
 	public string GetDescription()
 	{
-		ProductInfo info = this;
-		return info.description;
+		return this.description;
 	}
 
 	public void SetDescription(string value)
@@ -61,8 +57,7 @@ internal sealed class ProductInfo
 
 	public AboutOptions GetOptions()
 	{
-		ProductInfo info = this;
-		return info.options;
+		return this.options;
 	}
 
 	public void SetOptions(AboutOptions value)
@@ -72,8 +67,7 @@ internal sealed class ProductInfo
 
 	public Uri GetHomeUri()
 	{
-		ProductInfo info = this;
-		return info.homeUri;
+		return this.homeUri;
 	}
 
 	public void SetHomeUri(Uri value)
@@ -83,8 +77,7 @@ internal sealed class ProductInfo
 
 	public Uri GetSupportUri()
 	{
-		ProductInfo info = this;
-		return info.supportUri;
+		return this.supportUri;
 	}
 
 	public void SetSupportUri(Uri value)
@@ -94,8 +87,7 @@ internal sealed class ProductInfo
 
 	public Version GetFileVersion()
 	{
-		ProductInfo info = this;
-		return info.fileVersion;
+		return this.fileVersion;
 	}
 
 	public void SetFileVersion(Version value)
@@ -109,19 +101,19 @@ internal sealed class ProductInfo
 		// GetEntryAssembly returns null when the process was not started from a managed
 		// executable. The attribute lookups below then throw.
 		Assembly entryAssembly = Assembly.GetEntryAssembly();
-		AssemblyProductAttribute customAttribute = CustomAttributeExtensions.GetCustomAttribute<AssemblyProductAttribute>(entryAssembly);
-		string text = ((customAttribute != null) ? customAttribute.Product : null);
+		AssemblyProductAttribute productAttribute = CustomAttributeExtensions.GetCustomAttribute<AssemblyProductAttribute>(entryAssembly);
+		string productName = ((productAttribute != null) ? productAttribute.Product : null);
 		// When no product attribute is declared, the current name is kept. On a fresh instance
 		// that name is still null.
-		if (text == null)
+		if (productName == null)
 		{
-			text = result.GetProductName();
+			productName = result.GetProductName();
 		}
-		result.SetProductName(text);
-		AssemblyFileVersionAttribute customAttribute2 = CustomAttributeExtensions.GetCustomAttribute<AssemblyFileVersionAttribute>(entryAssembly);
-		if (customAttribute2 != null && !string.IsNullOrEmpty(customAttribute2.Version))
+		result.SetProductName(productName);
+		AssemblyFileVersionAttribute fileVersionAttribute = CustomAttributeExtensions.GetCustomAttribute<AssemblyFileVersionAttribute>(entryAssembly);
+		if (fileVersionAttribute != null && !string.IsNullOrEmpty(fileVersionAttribute.Version))
 		{
-			result.SetFileVersion(new Version(customAttribute2.Version));
+			result.SetFileVersion(new Version(fileVersionAttribute.Version));
 		}
 		return result;
 	}

@@ -77,17 +77,17 @@ internal static class DynamicLinker
 	}
 }
 
-internal struct HandleBlock
+internal struct CWPRETSTRUCT
 {
-	public IntPtr FirstHandle;
+	public IntPtr lResult;
 
-	public IntPtr SecondHandle;
+	public IntPtr lParam;
 
-	public IntPtr ThirdHandle;
+	public IntPtr wParam;
 
-	public uint Flags;
+	public uint message;
 
-	public IntPtr Extra;
+	public IntPtr hwnd;
 }
 
 internal delegate void NativeCallback(int code, IntPtr wParam, IntPtr lParam);

@@ -32,7 +32,7 @@ namespace OpcWatch
 
         #region Private Fields...
 
-        static int glbNumber = 0;
+        static int nextNumber = 0;
         int number;
 
         string applicationName;
@@ -81,7 +81,7 @@ namespace OpcWatch
         {
             // Numbers are handed out per process in creation order starting at 0 and appear in
             // ToString; the increment is not synchronized across threads.
-            number = (glbNumber++);
+            number = (nextNumber++);
 
             SetDefaultValues();
         }
@@ -173,7 +173,7 @@ namespace OpcWatch
         [
             DisplayName("Disconnect Timeout"),
             Category("Session"),
-            DefaultValue(10000)]
+            DefaultValue(OpcClient.DefaultDisconnectTimeout)]
         public int DisconnectTimeout
         {
             get { return disconnectTimeout; }
@@ -183,7 +183,7 @@ namespace OpcWatch
         [
             DisplayName("Reconnect Timeout"),
             Category("Session"),
-            DefaultValue(10000)]
+            DefaultValue(OpcClient.DefaultReconnectTimeout)]
         public int ReconnectTimeout
         {
             get { return reconnectTimeout; }
@@ -203,7 +203,7 @@ namespace OpcWatch
         [
             DisplayName("Session Timeout"),
             Category("Session"),
-            DefaultValue(60000)]
+            DefaultValue(OpcClient.DefaultSessionTimeout)]
         public int SessionTimeout
         {
             get { return sessionTimeout; }
@@ -424,8 +424,6 @@ namespace OpcWatch
         /// </summary>
         internal OpcClient CreateClient()
         {
-            Exception exception = null;
-
             /// The nominal separator, if not changed, is the default one
 
             OpcNodeId.Factory = new OpcNominalNodeIdFactory() { Separator = nodeIdentifierSeparator };
@@ -462,9 +460,7 @@ namespace OpcWatch
             }
             catch (Exception ex)
             {
-                exception = ex;
-
-                throw new Exception("Unable to Initializing User Identity.", exception);
+                throw new Exception("Unable to Initializing User Identity.", ex);
             }
 
             /// Setup the security policy.
@@ -512,11 +508,9 @@ namespace OpcWatch
 
                     /// Save it into the file used to load it the next time.
 
-                    var data = certificate.Export(X509ContentType.Pkcs12);
-
                     // If this write fails, the exception leaves the method and no client is
                     // returned.
-                    File.WriteAllBytes(fileName, data);
+                    File.WriteAllBytes(fileName, certificate.Export(X509ContentType.Pkcs12));
                 }
             }
 
