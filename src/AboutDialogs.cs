@@ -33,9 +33,9 @@ static class AboutDialogs
         ProductInfo info = view.GetInfo();
         info.SetSettings( settings ?? info.GetSettings() );
         // A name the lookup cannot resolve to null falls back to the view's current product name.
-        info.SetProductName( FileLocator.ValueOrName( productName ) ?? info.GetProductName() );
+        info.SetProductName( FileLocator.NullIfBlank( productName ) ?? info.GetProductName() );
         info.SetContext( productIcon ?? info.GetContext() );
-        info.SetDescription( FileLocator.ValueOrName( description ) ?? String.Empty );
+        info.SetDescription( FileLocator.NullIfBlank( description ) ?? String.Empty );
         info.SetOptions( options ?? info.GetOptions() );
         info.SetFileVersion( version ?? info.GetFileVersion() );
         view.ShowView();

@@ -17,19 +17,19 @@ static class DelegateAccessors
 
         internal Accessor( Func<T> getter, Action<T> setter )
         {
-            _func = getter;
-            _action = setter;
+            _getter = getter;
+            _setter = setter;
         }
 
         #endregion
 
         #region Instance members
 
-        private readonly Func<T> _func;
+        private readonly Func<T> _getter;
 
-        private readonly Action<T> _action;
+        private readonly Action<T> _setter;
 
-        public Func<T> GetGetter() => _func;
+        public Func<T> GetGetter() => _getter;
 
         /// <summary>
         /// True only when a getter exists and no setter; an accessor with neither delegate is not
@@ -37,7 +37,7 @@ static class DelegateAccessors
         /// </summary>
         public bool IsGetOnly() => ( GetGetter() != null && GetSetter() == null );
 
-        public Action<T> GetSetter() => _action;
+        public Action<T> GetSetter() => _setter;
 
         /// <summary>
         /// Throws NullReferenceException when no getter was supplied; the default struct value has
@@ -58,31 +58,31 @@ static class DelegateAccessors
 
         internal PairAccessor( Func<T1, T2> getter, Action<T1, T2> setter )
         {
-            _func = getter;
-            _action = setter;
+            _getter = getter;
+            _setter = setter;
         }
 
         #endregion
 
         #region Instance members
 
-        private readonly Func<T1, T2> _func;
+        private readonly Func<T1, T2> _getter;
 
-        private readonly Action<T1, T2> _action;
+        private readonly Action<T1, T2> _setter;
 
-        public Func<T1, T2> GetGetter() => _func;
+        public Func<T1, T2> GetGetter() => _getter;
 
         public bool IsGetOnly() => ( GetGetter() != null && GetSetter() == null );
 
-        public Action<T1, T2> GetSetter() => _action;
+        public Action<T1, T2> GetSetter() => _setter;
 
         /// <summary>
         /// The first argument acts as a key passed to the getter; the setter receives that key and
         /// the new value.
         /// </summary>
-        public T2 Read( T1 value ) => GetGetter()( value );
+        public T2 Read( T1 key ) => GetGetter()( key );
 
-        public void Write( T1 value1, T2 value2 ) => GetSetter()( value1, value2 );
+        public void Write( T1 key, T2 value ) => GetSetter()( key, value );
 
         #endregion
 

@@ -20,7 +20,7 @@ public class EnumField<T> where T : new()
         FieldLabelAttribute attribute = enumField.GetCustomAttribute<FieldLabelAttribute>();
         // A FieldLabelAttribute overrides the display name; when that yields null, the field's own name
         // is used instead.
-        if( attribute != null ) { _name = FileLocator.ValueOrName( attribute.Value() ); }
+        if( attribute != null ) { _name = FileLocator.NullIfBlank( attribute.Value() ); }
         _name = _name ?? enumField.Name;
     }
 

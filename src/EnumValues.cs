@@ -19,13 +19,13 @@ public sealed class EnumValues<T> : IEnumerable<T>
         list = new EnumFieldList<T>();
 
         // get each public static field of the enum.
-        foreach( var v in typeof(T).GetFields())
+        foreach( var field in typeof(T).GetFields())
         {
             // GetFields returns public fields only; the enum's instance value__ field has the
             // underlying integer type, so this test keeps just the named members.
-            if (v.FieldType.IsEnum)
+            if (field.FieldType.IsEnum)
             {
-                list.Add(v);
+                list.Add(field);
             }
         }
     }

@@ -12,7 +12,7 @@ internal static class FileLocator
     /// The value itself, or null when it is null or blank, so a blank name falls back to the
     /// caller's default.
     /// </summary>
-    public static string ValueOrName(string value)
+    public static string NullIfBlank(string value)
     {
         if (string.IsNullOrWhiteSpace(value))
         {
@@ -26,7 +26,7 @@ internal static class FileLocator
     /// </summary>
     public static string Resolve(string value)
     {
-        string text = ValueOrName(value);
+        string text = NullIfBlank(value);
         if (text == null)
         {
             return null;

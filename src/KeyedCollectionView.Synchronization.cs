@@ -1,6 +1,6 @@
 using System.Collections;
 
-sealed partial class KeyedCollectionView<T0, T1>
+sealed partial class KeyedCollectionView<TKey, TItem>
 {
     /// <summary>
     /// The view adds no locking of its own, so it reports what the wrapped collection reports.

@@ -5,22 +5,22 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
-sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, IEnumerable<T1>, IEnumerable, IList, ICollection
+sealed partial class KeyedCollectionView<TKey, TItem> : IList<TItem>, ICollection<TItem>, IEnumerable<TItem>, IEnumerable, IList, ICollection
 {
     /// <summary>
     /// Every read is forwarded to this collection, so changes made to it show through the view at
     /// once.
     /// </summary>
-    private KeyedCollection<T0, T1> collection;
+    private KeyedCollection<TKey, TItem> collection;
 
-    public KeyedCollectionView(KeyedCollection<T0, T1> collection)
+    public KeyedCollectionView(KeyedCollection<TKey, TItem> collection)
     {
         // A null collection is rejected here, so later members never check for it.
         Guard.RequireNotNull(collection, Strings.Get(0x2f728bd6), false);
         this.collection = collection;
     }
 
-    public IEqualityComparer<T0> GetComparer()
+    public IEqualityComparer<TKey> GetComparer()
     {
         return this.collection.Comparer;
     }
@@ -33,7 +33,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
         }
     }
 
-    bool ICollection<T1>.IsReadOnly
+    bool ICollection<TItem>.IsReadOnly
     {
         get
         {
@@ -99,7 +99,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
         }
     }
 
-    T1 IList<T1>.this[int index]
+    TItem IList<TItem>.this[int index]
     {
         get
         {
@@ -115,7 +115,7 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
     /// Only a getter is public; the interface setters throw, so items are never replaced through
     /// the view.
     /// </summary>
-    public T1 this[int index]
+    public TItem this[int index]
     {
         [DebuggerHidden]
         get
@@ -127,17 +127,17 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
     /// <summary>
     /// Follows KeyedCollection lookup, which throws KeyNotFoundException when the key is absent.
     /// </summary>
-    public T1 GetByKey(T0 key)
+    public TItem GetByKey(TKey key)
     {
         return this.collection[key];
     }
 
-    public bool ContainsKey(T0 key)
+    public bool ContainsKey(TKey key)
     {
         return this.collection.Contains(key);
     }
 
-    public bool Contains(T1 item)
+    public bool Contains(TItem item)
     {
         return this.collection.Contains(item);
     }
@@ -154,11 +154,11 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
     }
 
     /// <summary>
-    /// The cast throws InvalidCastException when value is not a T1, rather than returning false.
+    /// The cast throws InvalidCastException when value is not a TItem, rather than returning false.
     /// </summary>
     bool IList.Contains(object value)
     {
-        return Contains((T1)value);
+        return Contains((TItem)value);
     }
 
     void IList.Clear()
@@ -171,10 +171,10 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
     /// </summary>
     int IList.IndexOf(object value)
     {
-        return IndexOf((T1)value);
+        return IndexOf((TItem)value);
     }
 
-    public int IndexOf(T1 item)
+    public int IndexOf(TItem item)
     {
         return this.collection.IndexOf(item);
     }
@@ -194,32 +194,32 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
         throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
-    public void CopyTo(T1[] array, int arrayIndex)
+    public void CopyTo(TItem[] array, int arrayIndex)
     {
         this.collection.CopyTo(array, arrayIndex);
     }
 
-    void ICollection<T1>.Add(T1 item)
+    void ICollection<TItem>.Add(TItem item)
     {
         throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
-    void ICollection<T1>.Clear()
+    void ICollection<TItem>.Clear()
     {
         throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
-    bool ICollection<T1>.Remove(T1 item)
+    bool ICollection<TItem>.Remove(TItem item)
     {
         throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
     /// <summary>
-    /// Only a T1[] is accepted; any other array type fails at this cast.
+    /// Only a TItem[] is accepted; any other array type fails at this cast.
     /// </summary>
     void ICollection.CopyTo(Array array, int arrayIndex)
     {
-        CopyTo((T1[])array, arrayIndex);
+        CopyTo((TItem[])array, arrayIndex);
     }
 
     /// <summary>
@@ -227,17 +227,17 @@ sealed partial class KeyedCollectionView<T0, T1> : IList<T1>, ICollection<T1>, I
     /// throw.
     /// </summary>
     [DebuggerHidden]
-    public IEnumerator<T1> GetEnumerator()
+    public IEnumerator<TItem> GetEnumerator()
     {
         return this.collection.GetEnumerator();
     }
 
-    void IList<T1>.Insert(int index, T1 item)
+    void IList<TItem>.Insert(int index, TItem item)
     {
         throw new NotSupportedException(Strings.Get(0x2f728be7));
     }
 
-    void IList<T1>.RemoveAt(int index)
+    void IList<TItem>.RemoveAt(int index)
     {
         throw new NotSupportedException(Strings.Get(0x2f728be7));
     }

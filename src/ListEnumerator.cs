@@ -7,7 +7,7 @@ using System.Collections.Generic;
 internal sealed class ListEnumerator<T> : IEnumerator<T>
     where T : new()
 {
-    private T state;
+    private T current;
 
     private EnumValues<T> collection;
     private int index;
@@ -21,9 +21,9 @@ internal sealed class ListEnumerator<T> : IEnumerator<T>
         this.index = -1;
     }
 
-    public T Current => this.state;
+    public T Current => this.current;
 
-    object IEnumerator.Current => this.state;
+    object IEnumerator.Current => this.current;
 
     public EnumValues<T> GetList() => this.collection;
 
@@ -42,7 +42,7 @@ internal sealed class ListEnumerator<T> : IEnumerator<T>
         if (this.index >= this.collection.GetEnumFields().Count)
             return false;
 
-        this.state = this.collection.GetEnumFields()[this.index].Value;
+        this.current = this.collection.GetEnumFields()[this.index].Value;
 
         return true;
     }

@@ -502,7 +502,7 @@ internal static class MessageDialogs
         // The callback captures owner, so each call centers on its own owner even when several
         // boxes are shown one after another.
         using (HookSubscription.Create(HookType.CallWndProcRet,
-            new NativeCallback((code, wParam, lParam) => CenterOnOwner(owner, lParam))))
+            (code, wParam, lParam) => CenterOnOwner(owner, lParam)))
         {
             // The return happens inside the using block, so the hook is removed even if show
             // throws.

@@ -9,23 +9,23 @@ internal static class ResourceLookup
     /// <summary>
     /// The resources named after T: the .resx kept beside T's source file.
     /// </summary>
-    public static ResourceManager GetResourceManager<T>(string path)
+    public static ResourceManager GetResourceManager<T>(string prefix)
     {
-        return GetResourceManager<T>(path, typeof(T).FullName);
+        return GetResourceManager<T>(prefix, typeof(T).FullName);
     }
 
     /// <summary>
-    /// The resources with the base name under the path prefix (the build names a .resx by the
+    /// The resources with the base name under the prefix (the build names a .resx by the
     /// root namespace, its folder and its name). A base name the assembly holds without the
     /// prefix, as a build that names a form's .resx after the form does, is taken as it stands.
     /// </summary>
-    public static ResourceManager GetResourceManager<T>(string path, string baseName)
+    public static ResourceManager GetResourceManager<T>(string prefix, string baseName)
     {
         Assembly assembly = typeof(T).Assembly;
         string name = baseName;
-        if (assembly.GetManifestResourceInfo(name + ".resources") == null && !string.IsNullOrEmpty(path))
+        if (assembly.GetManifestResourceInfo(name + ".resources") == null && !string.IsNullOrEmpty(prefix))
         {
-            name = path + "." + baseName;
+            name = prefix + "." + baseName;
         }
         return new ResourceManager(name, assembly);
     }

@@ -58,7 +58,7 @@ namespace Lorvirix.Windows.Forms
 
     private void InitializeComponent()
     {
-      System.Resources.ResourceManager resources = ResourceLookup.GetResourceManager<AboutView>(DefaultPaths.GetResourcePath());
+      System.Resources.ResourceManager resources = ResourceLookup.GetResourceManager<AboutView>(DefaultPaths.GetResourcePrefix());
       this.licenseeSerialNumberLabel = new System.Windows.Forms.Label();
       this.licenseeAddressInfoLabel = new System.Windows.Forms.Label();
       this.licenseeStreetInfoLabel = new System.Windows.Forms.Label();
@@ -396,7 +396,7 @@ namespace Lorvirix.Windows.Forms
       // With no open forms, the dialog is shown without an owner.
       if (owner is null)
       {
-        DialogResult result = ShowDialog();
+        ShowDialog();
       }
       else
       {
@@ -446,17 +446,17 @@ namespace Lorvirix.Windows.Forms
         return;
       }
 
-      if (productIcon is Icon productIconIcon)
+      if (productIcon is Icon icon)
       {
         // Icons are converted to a bitmap because the PictureBox takes an Image. Any other object
         // type leaves the box empty but visible.
-        this.productIconPictureBox.Image = productIconIcon.ToBitmap();
+        this.productIconPictureBox.Image = icon.ToBitmap();
         return;
       }
 
-      if (productIcon is Image productIconImage)
+      if (productIcon is Image image)
       {
-        this.productIconPictureBox.Image = productIconImage;
+        this.productIconPictureBox.Image = image;
         return;
       }
     }
@@ -579,9 +579,9 @@ namespace Lorvirix.Windows.Forms
       }
 
       // Outside limited mode, the product info label and the logo trade vertical positions.
-      var h = this.productInfoLabel.Top;
+      var infoLabelTop = this.productInfoLabel.Top;
       this.productInfoLabel.Top = this.lorvirixLogoPictureBox.Top;
-      this.lorvirixLogoPictureBox.Top = h;
+      this.lorvirixLogoPictureBox.Top = infoLabelTop;
       this.lorvirixLogoPictureBox.Visible = true;
     }
 
