@@ -29,7 +29,7 @@ internal static class Localizer
     {
         if (resources == null)
         {
-            resources = ResourceLookup.GetResourceManager<AboutView>(DefaultPaths.GetResourcePrefix());
+            resources = ResourceLookup.GetResourceManager<AboutView>(DefaultPaths.GetResourcePath());
         }
         return resources.GetString(key, culture);
     }

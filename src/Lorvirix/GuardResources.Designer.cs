@@ -33,7 +33,7 @@ namespace Lorvirix
             {
                 if (ReferenceEquals(resourceMan, null))
                 {
-                    resourceMan = ResourceLookup.GetResourceManager<GuardResources>(DefaultPaths.GetResourcePrefix(), "Lorvirix.GuardResources");
+                    resourceMan = ResourceLookup.GetResourceManager<GuardResources>(DefaultPaths.GetResourcePath(), "Lorvirix.GuardResources");
                 }
                 return resourceMan;
             }

@@ -32,7 +32,7 @@ namespace Lorvirix.Licensing
             {
                 if (ReferenceEquals(resourceMan, null))
                 {
-                    resourceMan = ResourceLookup.GetResourceManager<LicenseExtensionsResources>(DefaultPaths.GetResourcePrefix(), "Lorvirix.Licensing.LicenseExtensionsResources");
+                    resourceMan = ResourceLookup.GetResourceManager<LicenseExtensionsResources>(DefaultPaths.GetResourcePath(), "Lorvirix.Licensing.LicenseExtensionsResources");
                 }
                 return resourceMan;
             }

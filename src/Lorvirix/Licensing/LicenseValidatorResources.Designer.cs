@@ -32,7 +32,7 @@ namespace Lorvirix.Licensing
             {
                 if (ReferenceEquals(resourceMan, null))
                 {
-                    resourceMan = ResourceLookup.GetResourceManager<LicenseValidatorResources>(DefaultPaths.GetResourcePrefix(), "Lorvirix.Licensing.LicenseValidatorResources");
+                    resourceMan = ResourceLookup.GetResourceManager<LicenseValidatorResources>(DefaultPaths.GetResourcePath(), "Lorvirix.Licensing.LicenseValidatorResources");
                 }
                 return resourceMan;
             }

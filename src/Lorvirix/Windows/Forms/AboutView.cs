@@ -58,7 +58,7 @@ namespace Lorvirix.Windows.Forms
 
     private void InitializeComponent()
     {
-      System.Resources.ResourceManager resources = ResourceLookup.GetResourceManager<AboutView>(DefaultPaths.GetResourcePrefix());
+      System.Resources.ResourceManager resources = ResourceLookup.GetResourceManager<AboutView>(DefaultPaths.GetResourcePath());
       this.licenseeSerialNumberLabel = new System.Windows.Forms.Label();
       this.licenseeAddressInfoLabel = new System.Windows.Forms.Label();
       this.licenseeStreetInfoLabel = new System.Windows.Forms.Label();

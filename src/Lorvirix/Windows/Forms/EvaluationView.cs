@@ -33,7 +33,7 @@ namespace Lorvirix.Windows.Forms
 
         private void InitializeComponent()
         {
-            var resources = ResourceLookup.GetResourceManager<EvaluationView>(DefaultPaths.GetResourcePrefix());
+            var resources = ResourceLookup.GetResourceManager<EvaluationView>(DefaultPaths.GetResourcePath());
             components = new Container();
             infoLabel = new Label();
             warningPictureBox = new PictureBox();

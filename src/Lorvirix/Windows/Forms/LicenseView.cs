@@ -55,7 +55,7 @@ namespace Lorvirix.Windows.Forms
 
 		private void InitializeComponent()
 		{
-			ResourceLookup.GetResourceManager<LicenseView>(DefaultPaths.GetResourcePrefix());
+			ResourceLookup.GetResourceManager<LicenseView>(DefaultPaths.GetResourcePath());
 			this.productNameLabel = new System.Windows.Forms.Label();
 			this.infoLabel = new System.Windows.Forms.Label();
 			this.registrationInfoLabel = new System.Windows.Forms.Label();
