@@ -109,7 +109,7 @@ internal sealed partial class MainWindow : Form
             try
             {
                 ExpandCompletion completion = new ExpandCompletion();
-                completion.expandState = this;
+                completion.expandWorker = this;
                 lock (session.GetSyncRoot())
                 {
                     // A double click selects and expands at once; the browse the selection started
@@ -118,7 +118,7 @@ internal sealed partial class MainWindow : Form
                     {
                         Action refresh;
                         owner.LoadChildren(session, eventArgs.Node, node, out refresh);
-                        Volatile.Write(ref completion.state, refresh);
+                        Volatile.Write(ref completion.refresh, refresh);
                         node.NodesAlreadyBrowsed = true;
                     }
                 }
@@ -138,8 +138,8 @@ internal sealed partial class MainWindow : Form
         /// </summary>
         private void FinishExpand(ExpandCompletion completion)
         {
-            completion.expandState.worker.Join();
-            Action refresh = Volatile.Read(ref completion.state) as Action;
+            completion.expandWorker.worker.Join();
+            Action refresh = Volatile.Read(ref completion.refresh) as Action;
             if (refresh != null)
             {
                 refresh.Invoke();

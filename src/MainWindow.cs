@@ -427,7 +427,7 @@ internal sealed partial class MainWindow : Form
 
     private void OnAboutClick(object sender, EventArgs e)
     {
-        AboutDialogs.ShowAbout((LicenseManager)null, Text, Icon, new AboutOptions?(default(AboutOptions)), (Version)null, (string)null);
+        AboutDialogs.ShowAbout(null, Text, Icon, AboutOptions.None, null, null);
     }
 
     private void OnNewProjectClick(object sender, EventArgs e)
@@ -3151,8 +3151,8 @@ internal sealed partial class MainWindow : Form
 
     private sealed class ExpandCompletion
     {
-        public object state;
-        public ExpandWorker expandState;
+        public object refresh;
+        public ExpandWorker expandWorker;
     }
 
     private sealed partial class NodeSelectState
