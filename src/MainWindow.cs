@@ -1033,7 +1033,8 @@ internal sealed partial class MainWindow : Form
                 m_openClient.Value.Disconnect();
             }
         }
-        m_shownValue = e.ChangedItem.Value;
+        // The question box reloads the grid, which selects its default row again without the event.
+        m_shownValue = propertyGrid.SelectedGridItem?.Value;
         // The labels and the tree text are refreshed in both cases, since the project's name or
         // policy may have changed.
         projectNameLabel.Text = ((WatchProject)propertyGrid.SelectedObject).ToString();
@@ -1228,6 +1229,8 @@ internal sealed partial class MainWindow : Form
         // selected node belongs to.
         propertyGrid.SelectedObject = m_openClient.Key;
         propertyGrid.ExpandAllGridItems();
+        // Mono's grid selects a row of the new object without SelectedGridItemChanged.
+        m_shownValue = propertyGrid.SelectedGridItem?.Value;
         ResetPropertyGridScroll();
         projectNameLabel.Text = m_openClient.Key.ToString();
         policyLabel.Text = m_openClient.Key.GetPolicyString();

@@ -202,17 +202,33 @@ public class ConnectionTests : IClassFixture<StandInServer>, IDisposable
     [Fact]
     public void SettingChangedWhileConnectedAsksAndAppliesAtTheNextConnect()
     {
-        using (MainWindowHost host = new MainWindowHost(this.ProjectsFile(true, this.server.Address)))
+        using (MainWindowHost host = new MainWindowHost(this.ProjectsFile(true, this.server.Address, this.server.Address)))
         {
-            TreeNode project = Project(host);
+            TreeNode project = Project(host, 1);
             host.Invoke(() => project.Expand());
             Assert.True(StandInServer.WaitUntil(() => HasRootFolders(host, project)));
 
+            // The last edit was another project's address; the grid then selects the Name row of
+            // this project by itself, and No must leave that row as it showed.
+            host.Invoke(() => host.Get<TreeView>("nodeTree").SelectedNode = Project(host, 0));
+            ProjectTests.Edit(host, "ServerAddress", "opc.tcp://localhost:4840/");
+            host.Invoke(() => host.Get<TreeView>("nodeTree").SelectedNode = project);
             Task<string> no = Dialogs.AnswerMessageBox(DialogResult.No);
+            ProjectTests.Edit(host, "Name", "Watcher");
+            no.Wait();
+            Assert.Equal("OPC Watch", ((WatchProject)project.Tag).ApplicationName);
+
+            no = Dialogs.AnswerMessageBox(DialogResult.No);
             ProjectTests.Edit(host, "Session Name", "renamed");
             no.Wait();
             Assert.Equal(string.Empty, ((WatchProject)project.Tag).SessionName);
             Assert.Equal(OpcClientState.Connected, State(host, project));
+
+            // The question box reloads the grid, which selects the Name row again by itself.
+            no = Dialogs.AnswerMessageBox(DialogResult.No);
+            ProjectTests.Edit(host, "Name", "Watcher");
+            no.Wait();
+            Assert.Equal("OPC Watch", ((WatchProject)project.Tag).ApplicationName);
 
             Task<string> yes = Dialogs.AnswerMessageBox(DialogResult.Yes);
             ProjectTests.Edit(host, "Session Name", "renamed");
